@@ -1,0 +1,25 @@
+using Ixvedor.Library;
+
+namespace Ixvedor.Performance
+{
+    public class CollectorErrorArgs
+    {
+        private Message msg;
+
+        /// <summary>
+        /// Stores the message as given; null is not rejected.
+        /// </summary>
+        public CollectorErrorArgs(Message msg)
+        {
+            this.msg = msg;
+        }
+
+        /// <summary>
+        /// Read-only: always returns the constructor's message.
+        /// </summary>
+        public Message Message
+        {
+            get { return msg; }
+        }
+    }
+}
