@@ -126,9 +126,9 @@ namespace Ixvedor.Sentry
 
 					s=sr.ReadLine(); //next line of the file	
 				}
-				// Reads on from the current position to find the last data record; this also
-				// closes the reader.
-				UpdateLastTime (sr); //close the reader
+				// Reads the file again to find the last data record, which may be the first one.
+				sr.Close();
+				UpdateLastTime (null);
 
 				if (classes.Count==0)
 				{
@@ -295,6 +295,7 @@ namespace Ixvedor.Sentry
 					if (counters.Count>0)
 					{
 						arr.Add (new PerfClass(pref.Class,counters));
+						((PerfClass)arr[arr.Count-1]).IsMultiInstance = GetPerfClass(pref.Class).IsMultiInstance;
 					}
 				}
 			}
@@ -302,8 +303,8 @@ namespace Ixvedor.Sentry
 		}
 
 		/// <summary>
-		/// tables[i] must match perfClass[i]; only the first class with a matching name receives a
-		/// record.
+		/// A class's rows go to the table of its name; only the first class with a matching name
+		/// receives a record.
 		/// </summary>
 		internal void GetData(PerfClass [] perfClass,DateTime start, DateTime end,ref DataTable [] tables)
 		{
@@ -327,7 +328,9 @@ namespace Ixvedor.Sentry
 							if (fr.Class.Equals(pref.Class))
 							{
 								// parse this record
-								DataTable data = tables[i];
+								int t = 0;
+								while (!tables[t].TableName.Equals(pref.Class)) t++;
+								DataTable data = tables[t];
 								foreach (string cntr in pref.Counters)
 								{
 									DataRow row = data.NewRow();
@@ -341,9 +344,8 @@ namespace Ixvedor.Sentry
 										row[SMF.INSTANCE]=SMF.NO_INSTANCE;
 									}
 									row[SMF.COUNTER]=cntr;
-									// The value is found by the counter's position in the class
-									// definition, so Counters order must match the file.
-									row[SMF.VALUE]=fr.GetCounterValueAt(pref.Counters.IndexOf(cntr));
+									// The value is found by the counter's position in the file's class definition.
+									row[SMF.VALUE]=fr.GetCounterValueAt(GetPerfClass(pref.Class).Counters.IndexOf(cntr));
 									data.Rows.Add(row);
 								}
 								break;
