@@ -51,7 +51,7 @@ namespace PdhCollector
                 case 65792:
                     return PerformanceItemType.NumberOfItems64;
                 // Zero is a listed code, so a zero type yields NumberOfItemsHEX32 rather than
-                // Invalid.
+                // Unknown.
                 case 0:
                     return PerformanceItemType.NumberOfItemsHEX32;
                 case 256:
@@ -74,9 +74,9 @@ namespace PdhCollector
                     return PerformanceItemType.Timer100Ns;
                 case 558957824:
                     return PerformanceItemType.Timer100NsInverse;
-                // Unlisted codes map to Invalid instead of throwing, so callers must check for it.
+                // Unlisted codes map to Unknown instead of throwing, so callers must check for it.
                 default:
-                    return PerformanceItemType.Invalid;
+                    return PerformanceItemType.Unknown;
             }
         }
         public unsafe PdhCollectorStub()

@@ -2,6 +2,10 @@ using Ixvedor.Library;
 
 namespace Ixvedor.Performance
 {
+#region CollectorErrorArgs Class
+    /// <summary>
+    /// Carries an error Message raised while collecting or looking up counters.
+    /// </summary>
     public class CollectorErrorArgs
     {
         private Message msg;
@@ -22,4 +26,5 @@ namespace Ixvedor.Performance
             get { return msg; }
         }
     }
+#endregion
 }

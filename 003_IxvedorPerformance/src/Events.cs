@@ -1,7 +1,10 @@
+using Ixvedor.Library.Performance;
 namespace Ixvedor.Performance
 {
+#region CollectorEventArgs Class
 	/// <summary>
 	/// Holds data associated with events sent from the IPerformanceCollector interface.
+	/// One sampling pass; the array can be empty when nothing is tracked or the pass failed.
 	/// </summary>
 	public class CollectorEventArgs
 	{
@@ -35,12 +38,20 @@ namespace Ixvedor.Performance
 				return data;
 			}
 		}
+		public PerformanceValue[] PerformanceValues
+		{
+			get{return data;}
+		}		
 	}
+	#endregion
 
 
+#region CollectorChangedEventArgs Class
 	/// <summary>
 	/// Holds data associated with events sent from the IPerformanceCollector when
 	/// a new collection is created.
+	/// Sent after the sampled set changes; CollectedItems holds the full set as it stands after the
+	/// change.
 	/// </summary>
 	public class CollectorChangedEventArgs
 	{
@@ -75,10 +86,15 @@ namespace Ixvedor.Performance
 				return items;
 			}
 		}
+		public PerformanceItem[] CollectedItems
+		{
+			get {return items;}
+		}
 
 		public override string ToString()
 		{
 			return "Operation " + operation;
 		}
 	}
+#endregion
 }

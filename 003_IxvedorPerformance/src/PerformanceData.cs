@@ -131,7 +131,7 @@ namespace Ixvedor.Performance
 		protected DateTime _previousStamp;
 		protected System.Collections.ArrayList _instances;
 		protected string _description;
-		protected Ixvedor.Library.Performance.PerformanceItemType _type = Ixvedor.Library.Performance.PerformanceItemType.Value;
+		protected Ixvedor.Library.Performance.PerformanceItemType _type = Ixvedor.Library.Performance.PerformanceItemType.Unknown;
 
 		/// <summary>
 		/// Creates a new instance of the CurrentSampleCounter class.
@@ -642,10 +642,11 @@ namespace Ixvedor.Performance
 				}
 				else
 				{
-					// The counter's stamp must be moved forward before the value is assigned,
-					// because the instance's average setter reads the counter's previous and last
-					// stamps.
-					instance.Parent.LastStamp = pvl.Time;
+					// The counter's stamp must be moved forward, once per batch, before the value is
+					// assigned, because the instance's average setter reads the counter's previous
+					// and last stamps.
+					if( instance.Parent.LastStamp != pvl.Time )
+						instance.Parent.LastStamp = pvl.Time;
 					instance.PerformanceValue = pvl;//updates average values
 				}
 

@@ -82,7 +82,7 @@ namespace Ixvedor.Performance
 		protected string _name;
 		protected int _id;
 		protected ArrayList _instances;
-        protected PerformanceItemType _type = PerformanceItemType.DoubleValue;
+        protected PerformanceItemType _type = PerformanceItemType.Unknown;
 		
 		public SampleCounter(SampleCategory parent, string name, int id, PerformanceItemType type)
 		{

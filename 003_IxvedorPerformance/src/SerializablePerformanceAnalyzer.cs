@@ -170,7 +170,7 @@ namespace Ixvedor.Performance
 		public void BeginCalibration()
 		{
 		// Collect formula items.
-			Hashtable htFormulaItems = new Hashtable();
+			Hashtable htFormulaItems = greenValues = new Hashtable();
 			AnalyzerEventArgs[] result = Analyze(resources);
 			List<FormulaItem> fiAL;
 			foreach(Ixvedor.SPA.AnalyzerEventArgs args in result)

@@ -121,7 +121,8 @@ namespace Ixvedor.Performance
 		}
 		public bool WMIInstanceExists(string instanceName)
 		{
-			return pcc.InstanceExists(instanceName);
+			// Mono's InstanceExists answers false for every instance, so the list is searched.
+			return Array.IndexOf(pcc.GetInstanceNames(), instanceName) >= 0;
 		}
 	}
 }

@@ -554,9 +554,10 @@ namespace Ixvedor.Repository
 			else
 			{
 				// For a known instance only the value and the counter's stamp move on. The type
-				// and description given when the counter was created are kept.
+				// and description given when the counter was created are kept. The stamp moves once
+				// per batch, before the value, as CurrentSampleInstance expects.
+				if(inst.Parent.LastStamp != val.Time) inst.Parent.LastStamp = val.Time;
 				inst.PerformanceValue = val;
-				inst.Parent.LastStamp = val.Time;
 			}
 		}
 

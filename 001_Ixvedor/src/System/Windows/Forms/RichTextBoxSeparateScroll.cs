@@ -198,13 +198,13 @@ namespace System.Windows.Forms
 		/// <returns>Nothing.</returns>
 		public void AddText(string text, Color color)
 		{
-			// Selects the trailing line break, so new text replaces it. Regular style and the
-			// given color then apply only to the new text.
-			rtfControl.Select(rtfControl.Text.Length-1, 1);
+			// Puts the caret before the trailing line break, so new text goes in front of it.
+			// Regular style and the given color then apply only to the new text.
+			rtfControl.Select(rtfControl.Text.Length-1, 0);
 			Font f = rtfControl.SelectionFont;
 			rtfControl.SelectionFont = new Font(f.FontFamily, f.Size, FontStyle.Regular);
 			rtfControl.SelectionColor = color;
-			// Appending "\n" keeps a line break at the end for the next call.
+			// The appended "\n" ends the new line; the trailing line break stays for the next call.
 			rtfControl.SelectedText = text + "\n";
 			rtfControl.Update();
 			// Moves to the end so the newest line is in view.

@@ -14,7 +14,14 @@ namespace Ixvedor.Library.Controls.Wizard
 		String Name{get;}
 		/// <summary>Getter for the parent <see cref="IWizard">wizard</see></summary>
 		/// <returns>The parent <see cref="IWizard">wizard</see></returns>
+		/// <remarks>Settable so a page can be attached to its wizard after it is constructed.</remarks>
 		IWizard Wizard{get; set;}
+		/// <summary>
+		/// Get-only, while PreviousPage is settable, so the back link can be reassigned from
+		/// outside the page.
+		/// </summary>
+		IWizardPage NextPage{get;}
+		IWizardPage PreviousPage{get; set;}
 		/// <summary>Getter for whether the current page data is complete or not.</summary>
 		/// <returns>true if the current page data is complete, false otherwise</returns>
 		/// <summary>Setter for whether the current page data is complete or not.</summary>

@@ -1,0 +1,183 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using Ixvedor.Library.Performance;
+
+
+namespace PdhCollector
+{
+    /// <summary>
+    /// The collector's native block (44 bytes): handles of its managed tables, the items added
+    /// (by InstanceID) and, per item, the counters opened for its instances.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 44)]
+    public struct PdhCollectorImplementation
+    {
+        public IntPtr items;
+        public IntPtr counters;
+    }
+
+    /// <summary>
+    /// The native functions the stub calls: allocation, the block's constructor (lr) and its
+    /// RemoveAllItems (lz).
+    /// </summary>
+    internal static unsafe class Module1
+    {
+        public static void* @new(uint size)
+        {
+            return (void*)Marshal.AllocHGlobal((int)size);
+        }
+
+        public static void delete(void* block)
+        {
+            Marshal.FreeHGlobal((IntPtr)block);
+        }
+
+        // The stub passes 1; the tables need no setting from it.
+        public static PdhCollectorImplementation* lr(PdhCollectorImplementation* block, uint flags)
+        {
+            block->items = GCHandle.ToIntPtr(GCHandle.Alloc(new Hashtable()));
+            block->counters = GCHandle.ToIntPtr(GCHandle.Alloc(new Hashtable()));
+            return block;
+        }
+
+        public static void lz(PdhCollectorImplementation* block)
+        {
+            Table(block->items).Clear();
+            Table(block->counters).Clear();
+        }
+
+        public static Hashtable Table(IntPtr handle)
+        {
+            return (Hashtable)GCHandle.FromIntPtr(handle).Target;
+        }
+    }
+
+    /// <summary>
+    /// Reads the items' counters through System.Diagnostics.PerformanceCounter. ALL and ANY
+    /// expand to the category's instances at each pass, TOTAL reads _Total, and a value of
+    /// _Total is named TOTAL.
+    /// </summary>
+    public partial class PdhCollectorStub
+    {
+        public unsafe PerformanceValue[] Collect(DateTime time)
+        {
+            Hashtable counters = Module1.Table(collector->counters);
+            ArrayList vals = new ArrayList();
+            foreach (PerformanceItem item in Module1.Table(collector->items).Values)
+            {
+                string[] instances = item.Instance == PerformanceItem.ALL || item.Instance == PerformanceItem.ANY
+                    ? new PerformanceCounterCategory(item.Category).GetInstanceNames()
+                    : new string[] { item.Instance == PerformanceItem.TOTAL ? "_Total" : item.Instance };
+                Hashtable opened = (Hashtable)counters[item.InstanceID];
+                if (opened == null) counters[item.InstanceID] = opened = new Hashtable();
+                foreach (string instance in instances)
+                {
+                    // A counter stays open between passes, so rates are taken over the interval.
+                    PerformanceCounter pc = (PerformanceCounter)opened[instance];
+                    if (pc == null) opened[instance] = pc = new PerformanceCounter(item.Category, item.Counter, instance, true);
+                    PerformanceValue pv = new PerformanceValue(item.Category, item.Counter, instance == "_Total" ? PerformanceItem.TOTAL : instance);
+                    pv.Time = time;
+                    pv.Value = pc.NextValue();
+                    pv.Type = GetType((uint)pc.CounterType);
+                    vals.Add(pv);
+                }
+            }
+            return (PerformanceValue[])vals.ToArray(typeof(PerformanceValue));
+        }
+
+        public unsafe PerformanceItem[] GetItems()
+        {
+            Hashtable items = Module1.Table(collector->items);
+            PerformanceItem[] result = new PerformanceItem[items.Count];
+            items.Values.CopyTo(result, 0);
+            return result;
+        }
+
+        public void SetItems(PerformanceItem[] items)
+        {
+            RemoveAllItems();
+            foreach (PerformanceItem item in items)
+            {
+                AddItem(item);
+            }
+        }
+
+        /// <summary>
+        /// Like PdhAddCounter, refuses a counter that the system lacks.
+        /// </summary>
+        public unsafe void AddItem(PerformanceItem item)
+        {
+            if (!PerformanceCounterCategory.CounterExists(item.Counter, item.Category))
+                throw new InvalidOperationException("Counter " + item + " does not exist.");
+            Module1.Table(collector->items)[item.InstanceID] = item;
+        }
+
+        public unsafe void RemoveItem(PerformanceItem item)
+        {
+            Module1.Table(collector->items).Remove(item.InstanceID);
+            Module1.Table(collector->counters).Remove(item.InstanceID);
+        }
+
+        public unsafe bool Contains(PerformanceItem item)
+        {
+            return Module1.Table(collector->items).ContainsKey(item.InstanceID);
+        }
+
+        public string[] GetCategories()
+        {
+            PerformanceCounterCategory[] categories = PerformanceCounterCategory.GetCategories();
+            string[] names = new string[categories.Length];
+            for (int i = 0; i < names.Length; i++) names[i] = categories[i].CategoryName;
+            return names;
+        }
+
+        /// <summary>
+        /// A category with instances lists the counters of its first instance.
+        /// </summary>
+        public string[] GetCounters(string category)
+        {
+            PerformanceCounterCategory pcc = new PerformanceCounterCategory(category);
+            string[] instances = pcc.GetInstanceNames();
+            PerformanceCounter[] counters = instances.Length > 0 ? pcc.GetCounters(instances[0]) : pcc.GetCounters();
+            string[] names = new string[counters.Length];
+            for (int i = 0; i < names.Length; i++) names[i] = counters[i].CounterName;
+            return names;
+        }
+
+        public string[] GetInstanceNames(string category)
+        {
+            string[] names = new PerformanceCounterCategory(category).GetInstanceNames();
+            for (int i = 0; i < names.Length; i++) if (names[i] == "_Total") names[i] = PerformanceItem.TOTAL;
+            return names;
+        }
+
+        /// <summary>
+        /// The instances with TOTAL, ALL and ANY; NO_INSTANCE alone for a category without
+        /// instances.
+        /// </summary>
+        public string[] GetAllInstanceNames(string category)
+        {
+            ArrayList names = new ArrayList(GetInstanceNames(category));
+            if (names.Count == 0) return new string[] { PerformanceItem.NO_INSTANCE };
+            if (!names.Contains(PerformanceItem.TOTAL)) names.Add(PerformanceItem.TOTAL);
+            names.Add(PerformanceItem.ALL);
+            names.Add(PerformanceItem.ANY);
+            return (string[])names.ToArray(typeof(string));
+        }
+
+        public string GetDescription(PerformanceItem item)
+        {
+            return new PerformanceCounter(item.Category, item.Counter, true).CounterHelp;
+        }
+
+        private unsafe void Finalize()
+        {
+            GCHandle.FromIntPtr(collector->items).Free();
+            GCHandle.FromIntPtr(collector->counters).Free();
+            Module1.delete(collector);
+            collector = null;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Ixvedor.Performance
+{
+	using NUnit.Framework;
+
+	[TestFixture]
+	public class PDHCollectorTest
+	{
+		[Test]
+		public void Collect()
+		{
+			WMICollectorTest.Run(new PDHCollector());
+		}
+	}
+}
