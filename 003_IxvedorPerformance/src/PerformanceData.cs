@@ -731,6 +731,18 @@ namespace Ixvedor.Performance
 					sampl.Remove( categoryId );
 				}
 			}
+			//drop the category's lookups, so that its values can be added again
+			CurrentSampleCategory cat = (CurrentSampleCategory)categoryHash[categoryId];
+			if( cat != null )
+			{
+				foreach( CurrentSampleCounter coun in cat.CurrentSampleCounters )
+				{
+					foreach( CurrentSampleInstance inst in coun.CurrentSampleInstances )
+						instanceHash.Remove( inst.Id );
+					counterHash.Remove( coun.Id );
+				}
+				categoryHash.Remove( categoryId );
+			}
 			//clear the currentSample of the category
 			currentSample.Remove( categoryId );
 		}

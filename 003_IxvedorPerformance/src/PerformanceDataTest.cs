@@ -80,6 +80,8 @@ namespace Ixvedor.Performance
 			Assert.AreEqual(1, repository.GetBigestSampleNo());
 			repository.RemoveBefore(T0.AddSeconds(40));
 			Assert.AreEqual(0, repository.GetBigestSampleNo());
+			repository.Add(Batch("Cat", T0.AddSeconds(50), 5));
+			Assert.AreEqual(5.0, repository.GetLastSample(Inst0)[0].Value);
 		}
 	}
 }
