@@ -19,8 +19,15 @@ namespace Ixvedor.Example
 	{
 		public static void Main(string[] args)
 		{
+			foreach (TerminalSession s in TerminalServices.ListSessions())
+				Console.WriteLine("Session  {0} {1} {2} {3}\\{4} client '{5}' {6} {7}", s.SessionId, s.WinStationName, s.ConnectState, s.DomainName, s.UserName, s.ClientName, s.ClientProtocolType, s.InitialProgram);
+
+			// SMF.log and the SamplesRepository's database are made in the working directory, where
+			// FirebirdClient also finds libfbembed.so: all are kept in bin.
+			DirectoryInfo smf = new DirectoryInfo(args[0]);
+			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
 			// The recording files' classes CPU and Memory, read through the SMF library.
-			using (SentryAdapter adapter = new SentryAdapter(new DirectoryInfo(args[0])))
+			using (SentryAdapter adapter = new SentryAdapter(smf))
 			{
 				PerformanceItem[] recorded = { new PerformanceItem("CPU", "Busy"), new PerformanceItem("CPU", "Idle"), new PerformanceItem("Memory", "Free") };
 				foreach (DataTable table in adapter.GetData(recorded, new DateTime(2000, 1, 1), DateTime.Now))
@@ -28,12 +35,6 @@ namespace Ixvedor.Example
 						Console.WriteLine("SMF      {0} {1:s} {2} = {3}", table.TableName, row[Data.TIME], row[Data.COUNTER], row[Data.VALUE]);
 			}
 
-			foreach (TerminalSession s in TerminalServices.ListSessions())
-				Console.WriteLine("Session  {0} {1} {2} {3}\\{4} client '{5}' {6} {7}", s.SessionId, s.WinStationName, s.ConnectState, s.DomainName, s.UserName, s.ClientName, s.ClientProtocolType, s.InitialProgram);
-
-			// SamplesRepository makes its database in the working directory, where FirebirdClient
-			// also finds libfbembed.so: both are kept in bin.
-			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
 			DataRepository data = new DataRepository();
 			SamplesRepository samples = new SamplesRepository();
 			PerformanceItem[][] items = {

@@ -63,6 +63,8 @@ namespace Ixvedor.Performance
 
 			c.Start();
 			Assert.IsTrue(collected.WaitOne(10000));
+			// Mono counts processor time in ticks of 10 ms: a rate needs a longer interval.
+			Thread.Sleep(1000);
 			c.ForceCollect();
 			Assert.IsTrue(collected.WaitOne(5000), "ForceCollect waited for the interval");
 			Hashtable vals = new Hashtable();

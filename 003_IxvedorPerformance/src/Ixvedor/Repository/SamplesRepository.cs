@@ -146,6 +146,8 @@ namespace Ixvedor.Repository
 				trans.Commit();
 
 				connection.Close();
+				// A pooled embedded attachment left open keeps the process from ending.
+				FbConnection.ClearPool(connection);
 				connection = null;
 			}
 		}

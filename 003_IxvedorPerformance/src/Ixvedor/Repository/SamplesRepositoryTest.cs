@@ -30,7 +30,7 @@ namespace Ixvedor.Repository
 			repository.RemoveBefore(t0.AddSeconds(10));
 			Assert.AreEqual(1, repository.GetAllData(inst0).Length);
 			repository.Dispose();
-			using (FbConnection connection = new FbConnection("ServerType=1;Database=DataRepository.fdb;User=SYSDBA;Password=masterkey"))
+			using (FbConnection connection = new FbConnection("ServerType=1;Database=DataRepository.fdb;User=SYSDBA;Password=masterkey;Pooling=false"))
 			{
 				connection.Open();
 				Assert.AreEqual(0, new FbCommand("SELECT count(*) FROM Samples", connection).ExecuteScalar());
