@@ -141,7 +141,7 @@ namespace audit
 					d.Class = Path.GetFileName(c);
 					d.Name = Path.GetFileName(e);
 					string ev = Read(e + "/uevent"), dev = Read(e + "/device/uevent");
-					d.Type = Key(ev, "DEVTYPE", '=');
+					d.Type = Key(ev, "DEVTYPE", '=') ?? d.Class;
 					if (Key(ev, "DEVNAME", '=') != null) d.PhysicalDeviceObjectName = "/dev/" + Key(ev, "DEVNAME", '=');
 					d.Description = Read(e + "/device/model") ?? Read(e + "/name");
 					d.Manufacturer = Read(e + "/device/vendor");

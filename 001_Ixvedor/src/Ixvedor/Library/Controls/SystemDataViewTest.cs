@@ -27,7 +27,9 @@ namespace Ixvedor.Library.Controls
 				// Each device class is one grouping node: a second node of the same class fails Add.
 				Hashtable classes = new Hashtable();
 				foreach (TreeNode n in tree.Nodes[0].Nodes) classes.Add(n.Text, n);
-				Assert.IsNotNull(Find(((TreeNode)classes["net"]).Nodes, "lo"));
+				// lo has no DEVTYPE: its Type is its subsystem.
+				Click(tree, Find(((TreeNode)classes["net"]).Nodes, "lo"));
+				StringAssert.Contains("Type: net", box.Text);
 				TreeNode root = Find(tree.Nodes[4].Nodes, "root");
 				Click(tree, root);
 				StringAssert.Contains("Home directory : /root", box.Text);
