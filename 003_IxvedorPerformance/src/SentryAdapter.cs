@@ -45,7 +45,10 @@ namespace Ixvedor.Performance {
 				if (categories.ContainsKey(item.Category) == false) {
 					categories.Add(item.Category, new ArrayList());
 				}
-				((ArrayList)categories[item.Category]).Add(item.Counter);
+				ArrayList counters = (ArrayList)categories[item.Category];
+				if (counters.Contains(item.Counter) == false) {
+					counters.Add(item.Counter);
+				}
 			}
 			ArrayList perfClasses = new ArrayList();
 			foreach (string cat in categories.Keys) {

@@ -27,7 +27,8 @@ namespace Ixvedor.Performance
 			List<string> rows = new List<string>();
 			using (SentryAdapter adapter = new SentryAdapter(dir))
 			{
-				PerformanceItem[] items = { new PerformanceItem("CPU", "Busy"), new PerformanceItem("Memory", "Free"), new PerformanceItem("CPU", "Idle") };
+				// Busy twice, for two instances: its rows still come once.
+				PerformanceItem[] items = { new PerformanceItem("CPU", "Busy"), new PerformanceItem("Memory", "Free"), new PerformanceItem("CPU", "Idle"), new PerformanceItem("CPU", "Busy", "1") };
 				foreach (DataTable table in adapter.GetData(items, new DateTime(2020, 1, 1, 12, 0, 0), new DateTime(2020, 1, 1, 12, 0, 15)))
 					foreach (DataRow row in table.Rows)
 						rows.Add(table.TableName + " " + row[Data.COUNTER] + " " + row[Data.VALUE] + " " + ((DateTime)row[Data.TIME]).Second);

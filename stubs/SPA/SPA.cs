@@ -181,9 +181,15 @@ namespace Ixvedor.SPA
 		void Analyze(object state)
 		{
 			foreach (Resource resource in resources)
-				foreach (AnalyzerEventArgs args in AnalyzeOnDemand(resource))
+			{
+				// A resource whose rules fail is skipped, as SerializablePerformanceAnalyzer.Analyze does.
+				AnalyzerEventArgs[] results;
+				try { results = AnalyzeOnDemand(resource); }
+				catch (Exception) { continue; }
+				foreach (AnalyzerEventArgs args in results)
 					if (eventHandler != null)
 						eventHandler(this, args);
+			}
 		}
 	}
 }
