@@ -56,8 +56,8 @@ namespace PdhCollector
 
     /// <summary>
     /// Reads the items' counters through System.Diagnostics.PerformanceCounter. ALL and ANY
-    /// expand to the category's instances at each pass, TOTAL reads _Total, and a value of
-    /// _Total is named TOTAL.
+    /// expand to the category's instances at each pass, TOTAL reads _Total or _Global_, and a
+    /// value of either is named TOTAL.
     /// </summary>
     public partial class PdhCollectorStub
     {
@@ -67,9 +67,9 @@ namespace PdhCollector
             ArrayList vals = new ArrayList();
             foreach (PerformanceItem item in Module1.Table(collector->items).Values)
             {
-                string[] instances = item.Instance == PerformanceItem.ALL || item.Instance == PerformanceItem.ANY
-                    ? new PerformanceCounterCategory(item.Category).GetInstanceNames()
-                    : new string[] { item.Instance == PerformanceItem.TOTAL ? "_Total" : item.Instance };
+                string[] names = new PerformanceCounterCategory(item.Category).GetInstanceNames();
+                string[] instances = item.Instance == PerformanceItem.ALL || item.Instance == PerformanceItem.ANY ? names
+                    : new string[] { item.Instance != PerformanceItem.TOTAL ? item.Instance : Array.IndexOf(names, "_Global_") >= 0 ? "_Global_" : "_Total" };
                 Hashtable opened = (Hashtable)counters[item.InstanceID];
                 if (opened == null) counters[item.InstanceID] = opened = new Hashtable();
                 foreach (string instance in instances)
@@ -77,7 +77,7 @@ namespace PdhCollector
                     // A counter stays open between passes, so rates are taken over the interval.
                     PerformanceCounter pc = (PerformanceCounter)opened[instance];
                     if (pc == null) opened[instance] = pc = new PerformanceCounter(item.Category, item.Counter, instance, true);
-                    PerformanceValue pv = new PerformanceValue(item.Category, item.Counter, instance == "_Total" ? PerformanceItem.TOTAL : instance);
+                    PerformanceValue pv = new PerformanceValue(item.Category, item.Counter, instance == "_Total" || instance == "_Global_" ? PerformanceItem.TOTAL : instance);
                     pv.Time = time;
                     pv.Value = pc.NextValue();
                     pv.Type = GetType((uint)pc.CounterType);
@@ -95,21 +95,29 @@ namespace PdhCollector
             return result;
         }
 
+        /// <summary>
+        /// Adds every item that exists, then refuses the missing ones.
+        /// </summary>
         public void SetItems(PerformanceItem[] items)
         {
             RemoveAllItems();
+            Exception refused = null;
             foreach (PerformanceItem item in items)
             {
-                AddItem(item);
+                try { AddItem(item); }
+                catch (Exception e) { refused = e; }
             }
+            if (refused != null) throw refused;
         }
 
         /// <summary>
-        /// Like PdhAddCounter, refuses a counter that the system lacks.
+        /// Like PdhAddCounter, refuses a counter or an instance that the system lacks.
         /// </summary>
         public unsafe void AddItem(PerformanceItem item)
         {
-            if (!PerformanceCounterCategory.CounterExists(item.Counter, item.Category))
+            if (!PerformanceCounterCategory.CounterExists(item.Counter, item.Category)
+                || (item.Instance != PerformanceItem.NO_INSTANCE && item.Instance != PerformanceItem.ALL && item.Instance != PerformanceItem.ANY
+                    && Array.IndexOf(GetInstanceNames(item.Category), item.Instance) < 0))
                 throw new InvalidOperationException("Counter " + item + " does not exist.");
             Module1.Table(collector->items)[item.InstanceID] = item;
         }
@@ -120,9 +128,15 @@ namespace PdhCollector
             Module1.Table(collector->counters).Remove(item.InstanceID);
         }
 
+        /// <summary>
+        /// Whether the item is collected: added itself, or through ALL or ANY of its counter.
+        /// </summary>
         public unsafe bool Contains(PerformanceItem item)
         {
-            return Module1.Table(collector->items).ContainsKey(item.InstanceID);
+            Hashtable items = Module1.Table(collector->items);
+            return items.ContainsKey(item.InstanceID)
+                || items.ContainsKey(new PerformanceItem(item.Category, item.Counter, PerformanceItem.ALL).InstanceID)
+                || items.ContainsKey(new PerformanceItem(item.Category, item.Counter, PerformanceItem.ANY).InstanceID);
         }
 
         public string[] GetCategories()
@@ -149,19 +163,18 @@ namespace PdhCollector
         public string[] GetInstanceNames(string category)
         {
             string[] names = new PerformanceCounterCategory(category).GetInstanceNames();
-            for (int i = 0; i < names.Length; i++) if (names[i] == "_Total") names[i] = PerformanceItem.TOTAL;
+            for (int i = 0; i < names.Length; i++) if (names[i] == "_Total" || names[i] == "_Global_") names[i] = PerformanceItem.TOTAL;
             return names;
         }
 
         /// <summary>
-        /// The instances with TOTAL, ALL and ANY; NO_INSTANCE alone for a category without
-        /// instances.
+        /// The instances (TOTAL where the system has one) with ALL and ANY; NO_INSTANCE alone for
+        /// a category without instances.
         /// </summary>
         public string[] GetAllInstanceNames(string category)
         {
             ArrayList names = new ArrayList(GetInstanceNames(category));
             if (names.Count == 0) return new string[] { PerformanceItem.NO_INSTANCE };
-            if (!names.Contains(PerformanceItem.TOTAL)) names.Add(PerformanceItem.TOTAL);
             names.Add(PerformanceItem.ALL);
             names.Add(PerformanceItem.ANY);
             return (string[])names.ToArray(typeof(string));
