@@ -42,9 +42,14 @@ namespace System.Management
 			List<ManagementObject> found = new List<ManagementObject>();
 			if (query.ClassName == "Win32_LogonSession")
 				foreach (string[] stat in ManagementObject.Processes())
+				{
 					// A session is listed once, by its leader, whose id is the session's.
-					if (stat[0] == stat[4] && (query.Property.Length == 0 || query.Value == stat[0]))
-						found.Add(ManagementObject.LogonSession(stat));
+					if (stat[0] != stat[4])
+						continue;
+					ManagementObject session = ManagementObject.LogonSession(stat);
+					if (query.Property.Length == 0 || Convert.ToString(session.Properties[query.Property].Value) == query.Value)
+						found.Add(session);
+				}
 			return new ManagementObjectCollection(found);
 		}
 	}
