@@ -67,17 +67,17 @@ namespace PdhCollector
             ArrayList vals = new ArrayList();
             foreach (PerformanceItem item in Module1.Table(collector->items).Values)
             {
-                string[] names = new PerformanceCounterCategory(item.Category).GetInstanceNames();
-                string[] instances = item.Instance == PerformanceItem.ALL || item.Instance == PerformanceItem.ANY ? names
-                    : new string[] { item.Instance != PerformanceItem.TOTAL ? item.Instance : Array.IndexOf(names, "_Global_") >= 0 ? "_Global_" : "_Total" };
+                string[] instances = item.Instance == PerformanceItem.ALL || item.Instance == PerformanceItem.ANY
+                    ? GetInstanceNames(item.Category)
+                    : new string[] { item.Instance };
                 Hashtable opened = (Hashtable)counters[item.InstanceID];
                 if (opened == null) counters[item.InstanceID] = opened = new Hashtable();
                 foreach (string instance in instances)
                 {
                     // A counter stays open between passes, so rates are taken over the interval.
                     PerformanceCounter pc = (PerformanceCounter)opened[instance];
-                    if (pc == null) opened[instance] = pc = new PerformanceCounter(item.Category, item.Counter, instance, true);
-                    PerformanceValue pv = new PerformanceValue(item.Category, item.Counter, instance == "_Total" || instance == "_Global_" ? PerformanceItem.TOTAL : instance);
+                    if (pc == null) opened[instance] = pc = new PerformanceCounter(item.Category, item.Counter, SystemInstance(item.Category, instance), true);
+                    PerformanceValue pv = new PerformanceValue(item.Category, item.Counter, instance);
                     pv.Time = time;
                     pv.Value = pc.NextValue();
                     pv.Type = GetType((uint)pc.CounterType);
@@ -85,6 +85,15 @@ namespace PdhCollector
                 }
             }
             return (PerformanceValue[])vals.ToArray(typeof(PerformanceValue));
+        }
+
+        /// <summary>
+        /// The system's name of an instance: TOTAL is _Global_ where the category has it, else _Total.
+        /// </summary>
+        private static string SystemInstance(string category, string instance)
+        {
+            if (instance != PerformanceItem.TOTAL) return instance;
+            return Array.IndexOf(new PerformanceCounterCategory(category).GetInstanceNames(), "_Global_") >= 0 ? "_Global_" : "_Total";
         }
 
         public unsafe PerformanceItem[] GetItems()

@@ -40,16 +40,18 @@ namespace System.Management
 		public ManagementObjectCollection Get()
 		{
 			List<ManagementObject> found = new List<ManagementObject>();
-			if (query.ClassName == "Win32_LogonSession")
-				foreach (string[] stat in ManagementObject.Processes())
-				{
-					// A session is listed once, by its leader, whose id is the session's.
-					if (stat[0] != stat[4])
-						continue;
-					ManagementObject session = ManagementObject.LogonSession(stat);
-					if (query.Property.Length == 0 || Convert.ToString(session.Properties[query.Property].Value) == query.Value)
-						found.Add(session);
-				}
+			if (query.ClassName != "Win32_LogonSession")
+				return new ManagementObjectCollection(found);
+			long boot = long.Parse(Regex.Match(File.ReadAllText("/proc/stat"), @"btime (\d+)").Groups[1].Value);
+			foreach (string[] stat in ManagementObject.Processes())
+			{
+				// A session is listed once, by its leader, whose id is the session's.
+				if (stat[0] != stat[4])
+					continue;
+				ManagementObject session = ManagementObject.LogonSession(stat, boot);
+				if (query.Property.Length == 0 || Convert.ToString(session.Properties[query.Property].Value) == query.Value)
+					found.Add(session);
+			}
 			return new ManagementObjectCollection(found);
 		}
 	}
@@ -146,11 +148,11 @@ namespace System.Management
 			}
 		}
 
-		internal static ManagementObject LogonSession(string[] stat)
+		/// <param name="boot">The boot time, in seconds since 1970</param>
+		internal static ManagementObject LogonSession(string[] stat, long boot)
 		{
-			string btime = Regex.Match(File.ReadAllText("/proc/stat"), @"btime (\d+)").Groups[1].Value;
 			// Start ticks are hundredths of a second since boot.
-			DateTime start = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(long.Parse(btime) + long.Parse(stat[20]) / 100.0).ToLocalTime();
+			DateTime start = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(boot + long.Parse(stat[20]) / 100.0).ToLocalTime();
 			int offset = (int)TimeZone.CurrentTimeZone.GetUtcOffset(start).TotalMinutes;
 			string dmtf = start.ToString("yyyyMMddHHmmss.ffffff") + (offset < 0 ? "-" : "+") + Math.Abs(offset).ToString("000");
 			return new ManagementObject("Win32_LogonSession.LogonId=\"" + stat[0] + "\"",
@@ -164,14 +166,16 @@ namespace System.Management
 		{
 			List<ManagementObject> found = new List<ManagementObject>();
 			string uid = null, name = "";
-			try
-			{
-				uid = Regex.Match(File.ReadAllText("/proc/" + Key + "/status"), @"Uid:\s+(\d+)").Groups[1].Value;
-			}
-			catch (Exception)
-			{
-			}
-			if (relatedClass == "Win32_UserAccount" && uid != null)
+			if (relatedClass == "Win32_UserAccount")
+				try
+				{
+					uid = Regex.Match(File.ReadAllText("/proc/" + Key + "/status"), @"Uid:\s+(\d+)").Groups[1].Value;
+				}
+				catch (Exception)
+				{
+					// The leader has ended: the session has no account.
+				}
+			if (uid != null)
 			{
 				foreach (string line in File.ReadAllLines("/etc/passwd"))
 				{
