@@ -61,9 +61,7 @@ namespace Ixvedor.Performance {
 					}
 				}
 				catch(Exception e) {
-					// Raised without a null check, so a Collect failure with no CollectorError
-					// subscriber throws from this thread.
-					collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+					if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 				}
 				if (collectorEvent != null) collectorEvent(this, new CollectorEventArgs(vals));
 
@@ -123,6 +121,12 @@ namespace Ixvedor.Performance {
 		#region ICollector Members
 		public Message Start() {
 			if (colThread.IsAlive == false) {
+				// A thread that has finished cannot be started again, so a new one takes its place.
+				if (colThread.ThreadState != ThreadState.Unstarted) {
+					colThread = new Thread(new ThreadStart(Collect));
+					colThread.Priority = ThreadPriority.Lowest;
+					colThread.Name = "PDH Collector";
+				}
 				colThread.Start();
 			}
 			return Message.OK_MESSAGE;
@@ -130,12 +134,13 @@ namespace Ixvedor.Performance {
 
 		/// <summary>
 		/// Blocks until the collection thread finishes its current pass and clears stopNow, polling
-		/// every 50 ms.
+		/// every 50 ms; returns at once when the thread does not run.
 		/// </summary>
 		public Message Stop() {
 			stopNow = true;
 			wakeUp.Set();
-			while (stopNow) Thread.Sleep(50);
+			while (stopNow && colThread.IsAlive) Thread.Sleep(50);
+			stopNow = false;
 			return Message.OK_MESSAGE;
 		}
 
@@ -182,7 +187,7 @@ namespace Ixvedor.Performance {
 				}
 			} catch (Exception e) {
 				Message errorMessage = new Message("Adding items", e, Message.ERROR, Message.NO_CODE);
-				collectorError(this, new CollectorErrorArgs(errorMessage));
+				if (collectorError != null) collectorError(this, new CollectorErrorArgs(errorMessage));
 			}
 		}
 
@@ -197,7 +202,7 @@ namespace Ixvedor.Performance {
 				}
 			} catch (Exception e) {
 				Message errorMessage = new Message("Counter " + item.ToString() + " used in current skin\ndoes not exist on this system and will not be collected.", e, Message.ERROR, Message.NO_CODE);
-				collectorError(this, new CollectorErrorArgs(errorMessage));
+				if (collectorError != null) collectorError(this, new CollectorErrorArgs(errorMessage));
 			}
 		}
 
@@ -233,7 +238,7 @@ namespace Ixvedor.Performance {
 			try {
 				return (string[])collector.GetCategories();
 			} catch (Exception e) {
-				collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
 			return new string[0];
 		}
@@ -242,7 +247,7 @@ namespace Ixvedor.Performance {
 			try {
 				return (string[])collector.GetCounters(category);
 			} catch (Exception e) {
-				collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
 			return new string[0];
 		}
@@ -254,7 +259,7 @@ namespace Ixvedor.Performance {
 					return (string[])collector.GetInstanceNames(categoryName);
 				}
 			} catch (Exception e) {
-				collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
 			return new string[0];
 		}
@@ -265,7 +270,7 @@ namespace Ixvedor.Performance {
 					return (string[])collector.GetAllInstanceNames(category);
 				}
 			} catch (Exception e) {
-				collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
 			return new string[0];
 		}

@@ -13,6 +13,12 @@ namespace Ixvedor.Performance
 			WMICollectorTest.Run(new PDHCollector());
 		}
 
+		[Test]
+		public void Unwatched()
+		{
+			WMICollectorTest.RunUnwatched(new PDHCollector());
+		}
+
 		/// <summary>
 		/// As WMICollector answers: TOTAL only where the system has one, an instance collected
 		/// through ALL is contained, and SetItems keeps every item that exists.

@@ -47,9 +47,9 @@ namespace Ixvedor.Performance
 				Resource[] r = null;
 				try
 				{
-					// The file name is taken relative to the current working directory, and any
+					// A relative file name is taken from the current working directory, and any
 					// read error leaves the resource list empty.
-					r = Ixvedor.SPA.FileUtil.ReadFromXMLFile(Environment.CurrentDirectory + "\\" + filename);
+					r = Ixvedor.SPA.FileUtil.ReadFromXMLFile(System.IO.Path.Combine(Environment.CurrentDirectory, filename));
 				}
 				catch(Exception)
 				{

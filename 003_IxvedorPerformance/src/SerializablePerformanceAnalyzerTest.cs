@@ -37,14 +37,14 @@ namespace Ixvedor.Performance
 			SerializablePerformanceAnalyzer analyzer = new SerializablePerformanceAnalyzer("grammar", "spa1.xml");
 			analyzer.ItemProvider = Provide;
 			analyzer.LoadConfiguration("spa1.xml");
-			analyzer.SaveConfiguration("spa2.xml");
+			analyzer.SaveConfiguration(Path.GetFullPath("spa2.xml"));
 			AnalyzerEventArgs[] on = analyzer.Analyze(new Resource[] { resource });
 			Assert.AreEqual(2, on.Length);
 			Assert.AreEqual(@"\Cat(c)\Ctr = 10", on[1].Rule.Formula);
 
 			analyzer = new SerializablePerformanceAnalyzer("grammar", "spa1.xml");
 			analyzer.ItemProvider = Provide;
-			analyzer.LoadConfiguration("spa2.xml");
+			analyzer.LoadConfiguration(Path.GetFullPath("spa2.xml"));
 			asked.Clear();
 			analyzer.BeginCalibration();
 			analyzer.EndCalibration();

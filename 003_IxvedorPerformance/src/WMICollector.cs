@@ -21,8 +21,8 @@ namespace Ixvedor.Performance
 		private int collectionInterval = 60;
 		private volatile bool stopNow;
 		/// <summary>
-		/// The thread is created once and only started by Start; a thread that has finished cannot
-		/// be started again.
+		/// The thread is created here and started by Start, which makes a new one once it has
+		/// finished.
 		/// </summary>
 		public WMICollector()
 		{
@@ -42,14 +42,21 @@ namespace Ixvedor.Performance
 		{
 			if (!colThread.IsAlive)
 			{
+				// A thread that has finished cannot be started again, so a new one takes its place.
+				if (colThread.ThreadState != System.Threading.ThreadState.Unstarted)
+				{
+					colThread = new Thread(new ThreadStart(Collect));
+					colThread.Priority = ThreadPriority.Lowest;
+					colThread.Name = "WMI Collector";
+				}
 				colThread.Start();
 			}
 			return Message.OK_MESSAGE;
 		}
 
 		/// <summary>
-		/// Blocks until the collector loop clears stopNow on its way out. If the thread was never
-		/// started, nothing clears the flag and this call does not return.
+		/// Blocks until the collector loop clears stopNow on its way out; returns at once when the
+		/// thread does not run.
 		/// </summary>
 		public Message Stop()
 		{
@@ -57,10 +64,11 @@ namespace Ixvedor.Performance
 			// Cuts the interval wait short so the loop sees stopNow without waiting out a full
 			// interval.
 			wakeUp.Set();
-			while(stopNow)
+			while(stopNow && colThread.IsAlive)
 			{
 				Thread.Sleep(50);
 			}
+			stopNow = false;
 			return Message.OK_MESSAGE;
 		}
 
@@ -171,7 +179,7 @@ namespace Ixvedor.Performance
 			}
 			if (exception != null)
 			{
-				CollectorError(this, new CollectorErrorArgs(new Message(exception, Message.ERROR)));
+				if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(new Message(exception, Message.ERROR)));
 			}
 		}
 
@@ -199,7 +207,7 @@ namespace Ixvedor.Performance
 				// One error is raised per failing item, with the item named in the message.
 				Message message = new Message("Counter " + item.ToString() + " used in current skin\ndoes not exist on this system and will not be collected.", 
                       ex, Message.ERROR, Message.NO_CODE);
-				CollectorError(this, new CollectorErrorArgs(message));
+				if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(message));
 			}
 		}
     /// <summary>
@@ -277,7 +285,7 @@ namespace Ixvedor.Performance
 			}
 			catch(Exception e)
 			{
-				CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 				return new string[0];
 			}
 		}
@@ -312,7 +320,7 @@ namespace Ixvedor.Performance
 			}
 			catch(Exception e)
 			{
-				CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 				return new string[0];
 			}
 		}
@@ -329,7 +337,7 @@ namespace Ixvedor.Performance
 			}
 			catch(Exception e)
 			{
-				CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
 			return new string[0];
 		}
@@ -346,7 +354,7 @@ namespace Ixvedor.Performance
 			}
 			catch(Exception e)
 			{
-				CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+				if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
 			return new string[0];
 		}
@@ -395,7 +403,7 @@ namespace Ixvedor.Performance
 				{
 					// A failure stops this pass early, but listeners still get the values gathered
 					// before it, possibly none.
-					CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
+					if (CollectorError != null) CollectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 				}
 				if (CollectorEvent != null)
 				{
@@ -630,6 +638,10 @@ namespace Ixvedor.Performance {
 			}
 		}
 
+		public void Dispose() {
+			perfCounter.Dispose();
+		}
+
 		public PerformanceValue Collect(DateTime time) {
 			return CreatePerformanceValue(perfCounter.CategoryName, perfCounter.CounterName, perfCounter.InstanceName, time, CounterValue, perfCounter);
 		}
@@ -743,6 +755,8 @@ namespace Ixvedor.Performance {
 			if (WMIInstances.IsTotal(wmiInstanceName) && this.HasTotalInstance == false) {
 				this.addTotalInstance = false;
 			} else {
+				WMIInstanceCollector wmiInstance = (WMIInstanceCollector)this.instances[wmiInstanceName];
+				if (wmiInstance != null) wmiInstance.Dispose();
 				this.instances.Remove(wmiInstanceName);
 			}
 		}
@@ -783,9 +797,9 @@ namespace Ixvedor.Performance {
 				tot.Time = time;
 				tot.Type = PerformanceItemType.Unknown;
 				// The computed total is the mean across all tracked instances, including those
-				// kept only for the total, e.g. 10, 20, 30 give 20. Its type is Unknown because
-				// the system has no counter for it.
-				tot.Value = total / (this.instances.Count);
+				// kept only for the total, e.g. 10, 20, 30 give 20, and 0 when there are none. Its
+				// type is Unknown because the system has no counter for it.
+				tot.Value = this.instances.Count > 0 ? total / (this.instances.Count) : 0;
 				vals.Add(tot);
 			}
 			return (PerformanceValue[])vals.ToArray(typeof(PerformanceValue));

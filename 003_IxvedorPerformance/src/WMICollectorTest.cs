@@ -80,6 +80,29 @@ namespace Ixvedor.Performance
 			c.ForceCollect();
 			Assert.IsFalse(collected.WaitOne(500));
 			Assert.AreEqual(1, errors.Count);
+			c.Start();
+			Assert.IsTrue(collected.WaitOne(10000), "Start after Stop collects again");
+			c.Stop();
+		}
+
+		[Test]
+		public void Unwatched()
+		{
+			RunUnwatched(new WMICollector());
+		}
+
+		/// <summary>
+		/// With no CollectorError handler a failure is not thrown, and Stop returns before Start.
+		/// </summary>
+		public static void RunUnwatched(ICollector c)
+		{
+			PerformanceItem missing = new PerformanceItem("Processor", "No Such Counter", "0");
+			c.AddItem(missing);
+			c.SetItems(new PerformanceItem[] { missing });
+			Thread stop = new Thread(delegate() { c.Stop(); });
+			stop.IsBackground = true;
+			stop.Start();
+			Assert.IsTrue(stop.Join(5000), "Stop before Start returns");
 		}
 	}
 }

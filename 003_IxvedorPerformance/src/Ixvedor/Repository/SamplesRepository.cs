@@ -51,6 +51,13 @@ namespace Ixvedor.Repository
 			}
 			catch
 			{
+				// A database that opened is closed, and its pooled attachment let go, before it
+				// is replaced.
+				if(connection != null)
+				{
+					connection.Close();
+					FbConnection.ClearPool(connection);
+				}
 				// Page size 8192; the last argument asks the provider to overwrite an existing
 				// file, so a database that failed to open for another reason is replaced.
 				FbConnection.CreateDatabase(GetConnectionStringBuilder().ToString(), 8192, false, true);
@@ -174,8 +181,8 @@ namespace Ixvedor.Repository
                 SampleCount++;
 
 				// The insert runs under the en-us culture, and the caller's culture is put back
-				// before the commit. If an insert throws, the culture is not put back and the
-				// transaction is left open.
+				// before the commit. If an insert throws, the culture is put back and the
+				// transaction is rolled back.
 				CultureInfo callerCultureInfo = Thread.CurrentThread.CurrentCulture;
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-us");
 
@@ -184,33 +191,43 @@ namespace Ixvedor.Repository
 				FbTransaction trans = connection.BeginTransaction(IsolationLevel.Serializable);
 				insertCommand.Transaction = trans;
 
-				// Every instance ever seen is written again on each batch, carrying its latest
-				// value even when it was absent from this batch, with this batch's stamp.
-				foreach(CurrentSampleCategory cat in categories)
+				try
 				{
-                    // Don't save data about processes
-                    if(cat.Name != "Process")
-                    {
-					    CurrentSampleCounter [] counter = cat.CurrentSampleCounters;
-					    foreach(CurrentSampleCounter coun in counter)
-					    {
-						    CurrentSampleInstance[] instances = coun.CurrentSampleInstances;
-						    foreach(CurrentSampleInstance inst in instances)
+					// Every instance ever seen is written again on each batch, carrying its latest
+					// value even when it was absent from this batch, with this batch's stamp.
+					foreach(CurrentSampleCategory cat in categories)
+					{
+	                    // Don't save data about processes
+	                    if(cat.Name != "Process")
+	                    {
+						    CurrentSampleCounter [] counter = cat.CurrentSampleCounters;
+						    foreach(CurrentSampleCounter coun in counter)
 						    {
-							    insertCommand.Parameters.Clear();
-							    insertCommand.Parameters.Add("@SampleTime", FbDbType.TimeStamp).Value = currentSample.LastStamp;
-							    insertCommand.Parameters.Add("@Category", FbDbType.VarChar, 75).Value = inst.PerformanceValue.Category;
-							    insertCommand.Parameters.Add("@Counter", FbDbType.VarChar, 75).Value = inst.PerformanceValue.Counter;
-							    insertCommand.Parameters.Add("@Instance", FbDbType.VarChar, 125).Value = inst.PerformanceValue.Instance;
-							    insertCommand.Parameters.Add("@Measure", FbDbType.Double).Value = inst.PerformanceValue.Value;
+							    CurrentSampleInstance[] instances = coun.CurrentSampleInstances;
+							    foreach(CurrentSampleInstance inst in instances)
+							    {
+								    insertCommand.Parameters.Clear();
+								    insertCommand.Parameters.Add("@SampleTime", FbDbType.TimeStamp).Value = currentSample.LastStamp;
+								    insertCommand.Parameters.Add("@Category", FbDbType.VarChar, 75).Value = inst.PerformanceValue.Category;
+								    insertCommand.Parameters.Add("@Counter", FbDbType.VarChar, 75).Value = inst.PerformanceValue.Counter;
+								    insertCommand.Parameters.Add("@Instance", FbDbType.VarChar, 125).Value = inst.PerformanceValue.Instance;
+								    insertCommand.Parameters.Add("@Measure", FbDbType.Double).Value = inst.PerformanceValue.Value;
 
-							    insertCommand.ExecuteNonQuery();
+								    insertCommand.ExecuteNonQuery();
+							    }
 						    }
-					    }
-                    }
+	                    }
+					}
 				}
-
-				Thread.CurrentThread.CurrentCulture = callerCultureInfo;
+				catch
+				{
+					trans.Rollback();
+					throw;
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = callerCultureInfo;
+				}
 				trans.Commit();
 				trans.Dispose();
 			}
@@ -274,12 +291,15 @@ namespace Ixvedor.Repository
 			// is reported as DateTime.MinValue.
 			try
 			{
-				minItemCommand.Parameters.Clear();
-				minItemCommand.Parameters.Add("@Category", FbDbType.VarChar, 75).Value = item.Category;
-				minItemCommand.Parameters.Add("@Counter", FbDbType.VarChar, 75).Value = item.Counter;
-				minItemCommand.Parameters.Add("@Instance", FbDbType.VarChar, 125).Value = item.Instance;
+				lock(currentSample)
+				{
+					minItemCommand.Parameters.Clear();
+					minItemCommand.Parameters.Add("@Category", FbDbType.VarChar, 75).Value = item.Category;
+					minItemCommand.Parameters.Add("@Counter", FbDbType.VarChar, 75).Value = item.Counter;
+					minItemCommand.Parameters.Add("@Instance", FbDbType.VarChar, 125).Value = item.Instance;
 
-				return (DateTime)GetScalar(minItemCommand);
+					return (DateTime)GetScalar(minItemCommand);
+				}
 			}
 			catch
 			{
