@@ -102,7 +102,7 @@ namespace Ixvedor.Info
 
 		public static void KillSession(uint sid)
 		{
-			string ERR_MSG = "Failed to terminate the following processes : ";
+			string ERR_MSG = "Failed to terminate the following processes : {0}";
 			// LogonId is a string property in WMI, so the value is quoted in the WQL filter.
 			SelectQuery logonSessionQuery = new SelectQuery(String.Format("SELECT * FROM Win32_LogonSession  WHERE LogonId = '{0}'", sid.ToString()));
 			ManagementObjectSearcher logonSessionSearcher = new ManagementObjectSearcher(logonSessionQuery);
@@ -117,7 +117,9 @@ namespace Ixvedor.Info
 					// Terminate can be invoked on it.
 					ManagementObject proc = new ManagementObject((string)process.Properties["Dependent"].Value);
 					object[] oResult = new object[] { (uint)0 };
-					proc.InvokeMethod("Terminate", oResult);
+					// A nonzero return status is a process that was not ended.
+					if (Convert.ToUInt32(proc.InvokeMethod("Terminate", oResult)) != 0)
+						sPIDs += (sPIDs.Length > 0 ? ", " : "") + process.Properties["Dependent"].Value;
 				}
 				if (sPIDs.Length > 0)
 					throw new Exception(String.Format(ERR_MSG, sPIDs));

@@ -3,9 +3,10 @@
 // read when asked: a session whose leader still runs, LogonId its id, LogonType Interactive (2)
 // when the leader has a terminal, else Service (5), StartTime the leader's start as a DMTF string.
 // Its Win32_UserAccount is the leader's user, its Win32_SessionProcess the processes of the
-// session, each a Win32_Process whose Terminate ends it.
+// session, each a Win32_Process whose Terminate ends it, or gives 2 when it may not.
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -203,13 +204,21 @@ namespace System.Management
 		}
 
 		/// <summary>
-		/// Terminate of a Win32_Process ends it; 0 comes back.
+		/// Terminate of a Win32_Process ends it; 0 comes back, or 2 (access denied) when the process
+		/// may not be ended, as WMI reports it.
 		/// </summary>
 		public object InvokeMethod(string methodName, object[] args)
 		{
 			if (methodName != "Terminate")
 				throw new NotSupportedException(methodName);
-			Process.GetProcessById(int.Parse(Key)).Kill();
+			try
+			{
+				Process.GetProcessById(int.Parse(Key)).Kill();
+			}
+			catch (Win32Exception)
+			{
+				return 2u;
+			}
 			return 0u;
 		}
 	}
