@@ -44,7 +44,8 @@ namespace Ixvedor.Sentry
 		public SMF(DirectoryInfo dir, string timeColumn, string instanceColumn, string counterColumn, string valueColumn, string noInstance)
 		{
 			// The directory is not checked here. A null or missing directory is rejected in
-			// Initialize with ArgumentException, after the log file has been opened.
+			// Initialize with ArgumentException, after the log file has been opened, which is then
+			// closed since the caller gets no object to dispose.
 			if(timeColumn == null || instanceColumn == null || counterColumn == null || valueColumn == null || noInstance == null) {
 				throw new ArgumentNullException();
 			}
@@ -53,7 +54,12 @@ namespace Ixvedor.Sentry
 			COUNTER = counterColumn;
 			VALUE = valueColumn;
 			NO_INSTANCE = noInstance;
-			Directory = dir;
+			try {
+				Directory = dir;
+			} catch(ArgumentException) {
+				Dispose();
+				throw;
+			}
 		}
 
 		~SMF() {
@@ -199,9 +205,9 @@ namespace Ixvedor.Sentry
 						logStream = File.Create(logFile);
 						logStream.Close();
 					}
-					// FileShare.Read lets the log be read while the library holds it open for
-					// writing.
-					logStream = new FileStream(logFile, FileMode.Truncate, FileAccess.Write, FileShare.Read);
+					// FileShare.ReadWrite lets the log be read while the library holds it open for
+					// writing, and another SMF of this process open it too.
+					logStream = new FileStream(logFile, FileMode.Truncate, FileAccess.Write, FileShare.ReadWrite);
 					smfTraceListener = new TextWriterTraceListener(logStream);
 					Dump("*** SeNTry Library Log ***\nStarted at: " + DateTime.Now + "\nSeNTry Files Directory: " + (directory != null? directory.ToString(): "null"));
 				} catch(Exception e) {
@@ -372,8 +378,10 @@ namespace Ixvedor.Sentry
 				Trace.Listeners.Clear();
 				bool wasAutoFlush = Trace.AutoFlush;
 				Trace.Listeners.Add(smfTraceListener);
-				// AutoFlush makes each line reach the file stream immediately.
+				// AutoFlush makes each line reach the file stream immediately, at the end of the log
+				// that another SMF may have written to or truncated.
 				Trace.AutoFlush = true;
+				logStream.Seek(0, SeekOrigin.End);
 				Trace.WriteLine(msg);
 				Trace.Listeners.Clear();
 				Trace.Listeners.AddRange(listeners);

@@ -41,10 +41,11 @@ namespace Ixvedor.Sentry
 
 		private void Initialize()
 		{
+			StreamReader sr = null;
 			try
 			{
 	
-				StreamReader sr = new StreamReader(new FileStream(FileInfo.FullName,FileMode.Open,FileAccess.Read));
+				sr = new StreamReader(new FileStream(FileInfo.FullName,FileMode.Open,FileAccess.Read));
 				FastRecord rec = new FastRecord ();
 				bool firstLine = true;
 				bool firstToken = true;
@@ -138,6 +139,7 @@ namespace Ixvedor.Sentry
 			}
 			catch(Exception e)
 			{
+				if (sr!=null) sr.Close();
 				throw new SMFException ("An error was encountered while processing the file "+FileInfo.ToString(), e);
 			}
 		}
@@ -180,6 +182,8 @@ namespace Ixvedor.Sentry
 			if (s.Length>MAX_LINE) 
 			{
 				s.Seek(s.Length-MAX_LINE,SeekOrigin.Begin);
+				// Text the reader buffered before the seek would otherwise be read first.
+				sr.DiscardBufferedData();
 				// Discards the line cut by the seek, which would otherwise be parsed as a broken
 				// record.
 				sr.ReadLine(); //read a line so we don't get partial record
@@ -187,15 +191,21 @@ namespace Ixvedor.Sentry
 			Record rec = null;
 
 			// Read in timed records till the latest record
-			for (string s1 = sr.ReadLine();s1!=null;s1 = sr.ReadLine())
+			try
 			{
-				Record r = new Record (s1.Split(splitChar),compression);
-				if (r.IsData) 
+				for (string s1 = sr.ReadLine();s1!=null;s1 = sr.ReadLine())
 				{
-					rec=r;
+					Record r = new Record (s1.Split(splitChar),compression);
+					if (r.IsData) 
+					{
+						rec=r;
+					}
 				}
 			}
-			sr.Close();
+			finally
+			{
+				sr.Close();
+			}
 
 			if (rec==null) 
 			{
@@ -309,95 +319,107 @@ namespace Ixvedor.Sentry
 		internal void GetData(PerfClass [] perfClass,DateTime start, DateTime end,ref DataTable [] tables)
 		{
 			StreamReader sr = new StreamReader(new FileStream(FileInfo.FullName,FileMode.Open,FileAccess.Read));
-			FastRecord fr = new FastRecord();
-			string s = sr.ReadLine();
-			while(s!=null)
+			try
 			{
-				fr.Content=s.Split(splitChar);
-				fr.Compression  = compression;
-
-				if (fr.IsData)
+				FastRecord fr = new FastRecord();
+				string s = sr.ReadLine();
+				while(s!=null)
 				{
-					DateTime dt = fr.Time.AddHours(-gmt);
-					// Both window ends are inclusive.
-					if (!(dt<start) && !(dt>end))
+					fr.Content=s.Split(splitChar);
+					fr.Compression  = compression;
+
+					if (fr.IsData)
 					{
-						for (int i=0;i<perfClass.Length;i++)
+						DateTime dt = fr.Time.AddHours(-gmt);
+						// Both window ends are inclusive.
+						if (!(dt<start) && !(dt>end))
 						{
-							PerfClass pref = perfClass[i];
-							if (fr.Class.Equals(pref.Class))
+							for (int i=0;i<perfClass.Length;i++)
 							{
-								// parse this record
-								int t = 0;
-								while (!tables[t].TableName.Equals(pref.Class)) t++;
-								DataTable data = tables[t];
-								foreach (string cntr in pref.Counters)
+								PerfClass pref = perfClass[i];
+								if (fr.Class.Equals(pref.Class))
 								{
-									DataRow row = data.NewRow();
-									row[SMF.TIME]=dt;
-									if (pref.IsMultiInstance) 
+									// parse this record
+									int t = 0;
+									while (!tables[t].TableName.Equals(pref.Class)) t++;
+									DataTable data = tables[t];
+									foreach (string cntr in pref.Counters)
 									{
-										row[SMF.INSTANCE]=fr.GetInstance();
+										DataRow row = data.NewRow();
+										row[SMF.TIME]=dt;
+										if (pref.IsMultiInstance) 
+										{
+											row[SMF.INSTANCE]=fr.GetInstance();
+										}
+										else
+										{
+											row[SMF.INSTANCE]=SMF.NO_INSTANCE;
+										}
+										row[SMF.COUNTER]=cntr;
+										// The value is found by the counter's position in the file's class definition.
+										row[SMF.VALUE]=fr.GetCounterValueAt(GetPerfClass(pref.Class).Counters.IndexOf(cntr));
+										data.Rows.Add(row);
 									}
-									else
-									{
-										row[SMF.INSTANCE]=SMF.NO_INSTANCE;
-									}
-									row[SMF.COUNTER]=cntr;
-									// The value is found by the counter's position in the file's class definition.
-									row[SMF.VALUE]=fr.GetCounterValueAt(GetPerfClass(pref.Class).Counters.IndexOf(cntr));
-									data.Rows.Add(row);
+									break;
 								}
-								break;
 							}
 						}
 					}
-				}
 
-				//next round
-				s=sr.ReadLine();
+					//next round
+					s=sr.ReadLine();
+				}
 			}
-			sr.Close();
+			finally
+			{
+				sr.Close();
+			}
 		}
 
 		internal void GetData(string className,string counterName,DateTime start, DateTime end, ref DataTable table)
 		{
 			StreamReader sr = new StreamReader(new FileStream(FileInfo.FullName,FileMode.Open,FileAccess.Read));
-			PerfClass pref = GetPerfClass(className);
-			// parse this record
-			int counterIndex = pref.Counters.IndexOf(counterName);
-			FastRecord fr = new FastRecord();
-			string s = sr.ReadLine();
-			while(s!=null)
+			try
 			{
-				fr.Content=s.Split(splitChar);
-				fr.Compression=compression;
-
-				if (fr.IsData && fr.Class.Equals(className))
+				PerfClass pref = GetPerfClass(className);
+				// parse this record
+				int counterIndex = pref.Counters.IndexOf(counterName);
+				FastRecord fr = new FastRecord();
+				string s = sr.ReadLine();
+				while(s!=null)
 				{
-					DateTime dt = fr.Time.AddHours(-gmt);
-					if (!(dt<start) && !(dt>end))
-					{
-						DataRow row = table.NewRow();
-						row[SMF.TIME]=dt;
-						if (pref.IsMultiInstance) 
-						{
-							row[SMF.INSTANCE]=fr.GetInstance();
-						}
-						else
-						{
-							row[SMF.INSTANCE]=SMF.NO_INSTANCE;
-						}
-						row[SMF.COUNTER]=counterName;
-						row[SMF.VALUE]=fr.GetCounterValueAt(counterIndex);
-						table.Rows.Add(row);
-					}
-				}
+					fr.Content=s.Split(splitChar);
+					fr.Compression=compression;
 
-				//next round
-				s=sr.ReadLine();
+					if (fr.IsData && fr.Class.Equals(className))
+					{
+						DateTime dt = fr.Time.AddHours(-gmt);
+						if (!(dt<start) && !(dt>end))
+						{
+							DataRow row = table.NewRow();
+							row[SMF.TIME]=dt;
+							if (pref.IsMultiInstance) 
+							{
+								row[SMF.INSTANCE]=fr.GetInstance();
+							}
+							else
+							{
+								row[SMF.INSTANCE]=SMF.NO_INSTANCE;
+							}
+							row[SMF.COUNTER]=counterName;
+							row[SMF.VALUE]=fr.GetCounterValueAt(counterIndex);
+							table.Rows.Add(row);
+						}
+					}
+
+					//next round
+					s=sr.ReadLine();
+				}
 			}
-			sr.Close();
+			finally
+			{
+				sr.Close();
+			}
 		}
 
 		static readonly int MAX_LINE=8192;

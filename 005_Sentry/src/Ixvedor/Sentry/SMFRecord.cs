@@ -289,7 +289,7 @@ namespace Ixvedor.Sentry
 				// Keeps the failing record's tokens and the parse error's stack trace so the bad
 				// line can be reported.
 				RecordException re = new RecordException (e,content);
-				re.RecordMessage = "Integer token expected. This token was encountered: "+content[index];
+				re.RecordMessage = "Integer token expected. This token was encountered: "+(index<content.Length?content[index]:"none");
 				re.RecordStackTrace = e.StackTrace;
 				throw re;
 			}

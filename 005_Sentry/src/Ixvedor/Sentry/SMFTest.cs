@@ -94,5 +94,19 @@ namespace Ixvedor.Sentry
 				Assert.AreEqual(new object[] {T0, "-", "C", "3"}, t[0].Rows[0].ItemArray);
 			}
 		}
+
+		[Test] public void SecondSMFWhileFirstOpen()
+		{
+			using (SMF a = Open("a.1.SMF", GMT + MEM + Data("Mem", 10, "7")))
+			using (SMF b = Open()) {
+				Assert.AreEqual(1, a.GetData("Mem", "M", T0, T0).Rows.Count);
+			}
+		}
+
+		[Test] public void MissingFolderClosesLog()
+		{
+			Assert.Throws<ArgumentException>(delegate { new SMF(new DirectoryInfo(Path.Combine(root, "none")), "T", "I", "C", "V", "-"); });
+			File.Open(Path.Combine(Environment.CurrentDirectory, "SMF.log"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+		}
 	}
 }
