@@ -192,11 +192,14 @@ namespace Ixvedor.Library.Controls
 			// Fill the inner area
 			e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			// The fill is drawn first so the border stroke covers its edge.
-			e.Graphics.FillPath(new SolidBrush(InnerBackColor), path);
+			SolidBrush innerBrush = new SolidBrush(InnerBackColor);
+			e.Graphics.FillPath(innerBrush, path);
 
 			// Draw the border
 			e.Graphics.DrawPath(borderPen, path);
 
+			innerBrush.Dispose();
+			borderPen.Dispose();
 			path.Dispose();
 		}
 

@@ -124,6 +124,7 @@ namespace Ixvedor.Library.Controls
 		/// <value>Type <see cref="T:System.Drawing.Color"/>.</value>
 		public override Color ForeColor
 		{
+			get {return label.DisabledLinkColor;}
 			set {label.DisabledLinkColor = value;}
 		}
 

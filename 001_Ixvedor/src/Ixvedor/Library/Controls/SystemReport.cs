@@ -60,9 +60,6 @@ namespace Ixvedor.Library.Controls
 			System.Collections.Hashtable allDevices = new System.Collections.Hashtable();
 			foreach (audit.Device device in AuditWrapper.GetInstance().presentDevices)
 			{
-				// Only devices that report YES for Removable are listed; devices giving any other
-				// value are left out of the report.
-				if(device.Removable != YesNoValue.YES) continue;
 				// Devices are grouped by class, so each class gets one subtitle with all its
 				// devices under it.
 				if(!allDevices.ContainsKey(device.Class))

@@ -7,7 +7,7 @@ namespace Ixvedor.Library.Controls
 	[TestFixture]
 	public class SystemReportTest
 	{
-		/// <summary>The report holds every part, filled from the audit; only removable devices are listed.</summary>
+		/// <summary>The report holds every part, filled from the audit; every present device is listed, removable or not.</summary>
 		[Test] public void Report()
 		{
 			using (Form f = new Form())
@@ -22,8 +22,7 @@ namespace Ixvedor.Library.Controls
 				foreach (string s in new string[] { a.cpus[0].Name, a.logicalDisks[0].Name, "\nlo \n", "\nroot \n", a.operatingSystem.Name, "Program: " + a.software[0].Name })
 					StringAssert.Contains(s, t);
 				foreach (Device d in a.presentDevices)
-					if (d.Removable != YesNoValue.UndefinedValue)
-						Assert.AreEqual(d.Removable == YesNoValue.YES, t.Contains("\n" + d.Name + " \n"), d.Name);
+					StringAssert.Contains("\n" + d.Name + " \n", t);
 			}
 		}
 	}

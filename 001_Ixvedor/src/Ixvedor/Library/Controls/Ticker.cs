@@ -67,9 +67,6 @@ namespace Ixvedor.Library.Controls
 
 		public void Dispose()
 		{
-			// The timer is not in components, so it is stopped and disposed here.
-			this._tickTimer.Stop();
-			this._tickTimer.Dispose();
 			Dispose(true);
 		}
 
@@ -78,6 +75,9 @@ namespace Ixvedor.Library.Controls
 		{
 			if( disposing )
 			{
+				// The timer is not in components, so it is stopped and disposed here.
+				this._tickTimer.Stop();
+				this._tickTimer.Dispose();
 				if(components != null)
 				{
 					components.Dispose();
@@ -336,7 +336,8 @@ namespace Ixvedor.Library.Controls
 			// capped at 2 px per tick.
 			if (diffSize / (double)this.Duration > 0.03)
 			{
-				// target 20 refreshes per second
+				// target 20 refreshes per second, undoing an interval stretched for shorter text
+				this._interval = 50;
 				this.Step = Math.Max(1, Math.Min(2, diffSize * this._interval / this.Duration));
 				return true;
 			}

@@ -61,6 +61,16 @@ namespace Ixvedor.Library.Controls
 			Assert.AreEqual(0, ticker.RTF.Left);
 		}
 
+		/// <summary>Disposing the form while the text scrolls stops the ticker's timer.</summary>
+		[Test] public void DisposeStopsTimer()
+		{
+			ticker.RTF.Text = "A ticker text wider than the control";
+			Pointer("OnMouseEnter");
+			form.Dispose();
+			System.Windows.Forms.Timer t = (System.Windows.Forms.Timer)typeof(Ticker).GetField("_tickTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ticker);
+			Assert.IsFalse(t.Enabled);
+		}
+
 		/// <summary>Text that fits does not move.</summary>
 		[Test] public void ShortTextStays()
 		{

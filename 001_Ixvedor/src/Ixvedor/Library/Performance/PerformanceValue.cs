@@ -68,7 +68,8 @@ namespace Ixvedor.Library.Performance
 
 		public override int GetHashCode()
 		{
-			return counter.GetHashCode() + category.GetHashCode() + instance.GetHashCode();
+			// Lower-cased, so values that Equals finds equal ignoring case get the same hash code.
+			return counter.ToLower().GetHashCode() + category.ToLower().GetHashCode() + instance.ToLower().GetHashCode();
 		}
 
 		public object Clone()

@@ -23,5 +23,14 @@ namespace Ixvedor.Library.Performance
 			Assert.AreEqual(42, c.Value);
 			Assert.AreEqual(PerformanceItemType.Timer100NsInverse, c.Type);
 		}
+
+		/// <summary>Values equal but for letter case share a hash code, so a hashtable finds one by the other.</summary>
+		[Test]
+		public void HashIgnoresCase()
+		{
+			System.Collections.Hashtable h = new System.Collections.Hashtable();
+			h[new PerformanceValue("Processor", "% Processor Time", "_Total")] = 1;
+			Assert.IsTrue(h.ContainsKey(new PerformanceValue("PROCESSOR", "% processor time", "_total")));
+		}
 	}
 }

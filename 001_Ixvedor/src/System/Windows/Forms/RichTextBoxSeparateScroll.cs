@@ -116,9 +116,9 @@ namespace System.Windows.Forms
 				{
 					try
 					{
-						// Position 0 of the text box's own scroll position means no special
-						// handling; the message still goes on to the base handler.
-						if (GetScrollPos(rtfControl.Handle, APIsMacros.SB_CTL) == 0)
+						// Position 0 of the scroll bar control means no special handling; the
+						// message still goes on to the base handler.
+						if (GetScrollPos(vsbControl.Handle, APIsMacros.SB_CTL) == 0)
 						{
 						}
 						else if(((int)msg.WParam & 0xFFFF) == APIsMacros.SB_THUMBTRACK)
@@ -163,9 +163,8 @@ namespace System.Windows.Forms
 			{
 				int first_char_index = rtfControl.GetFirstCharIndexFromLine(first_line);
 				int last_char_index = rtfControl.GetFirstCharIndexFromLine(last_line);
-				// The second argument is a length but is given a char index, so the selection can
-				// reach past the last line.
-				rtfControl.Select(first_char_index, last_char_index);
+				// The selection runs from the first shown line up to the start of the last one.
+				rtfControl.Select(first_char_index, last_char_index - first_char_index);
 				// Scrolling the selection into view moves the text. The selection is then
 				// collapsed so that no highlight remains.
 				rtfControl.ScrollToCaret();

@@ -6,7 +6,7 @@ namespace System.Windows.Forms
 	[TestFixture]
 	public class RichTextBoxSeparateScrollTest
 	{
-		/// <summary>Lines are appended in their colour, the scroll bar follows the last one; ClearText empties the box.</summary>
+		/// <summary>Lines are appended in their colour, the scroll bar follows the last one and moves the shown lines; ClearText empties the box.</summary>
 		[Test] public void AddAndClear()
 		{
 			using (Form f = new Form())
@@ -28,6 +28,11 @@ namespace System.Windows.Forms
 				Assert.AreEqual(bar.Maximum, bar.Value);
 				int y = rtf.GetPositionFromCharIndex(rtf.GetFirstCharIndexFromLine(29)).Y;
 				Assert.IsTrue(y >= 0 && y < rtf.Height, "last line at " + y);
+				// Moving the bar selects the shown lines, up to the one its value marks, to scroll them into view.
+				string selected = "";
+				rtf.SelectionChanged += delegate { if (rtf.SelectionLength > selected.Length) selected = rtf.SelectedText; };
+				bar.Value = bar.Minimum + 5;
+				StringAssert.EndsWith("line " + (bar.Value - 1) + "\n", selected);
 				s.ClearText();
 				Assert.AreEqual("", rtf.Text.Trim());
 			}

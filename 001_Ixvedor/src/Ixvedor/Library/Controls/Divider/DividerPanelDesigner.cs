@@ -13,11 +13,11 @@ namespace Ixvedor.Library.Controls.Divider
 		{
 		}
 		/// <summary>
-		/// Hides BorderStyle from the designer's property list; the base filter is not called, so
-		/// only this removal applies.
+		/// Hides BorderStyle from the designer's property list, after the base filter.
 		/// </summary>
 		protected override void PreFilterProperties(IDictionary properties)
 		{
+			base.PreFilterProperties(properties);
 			properties.Remove("BorderStyle");
 		}
 	}

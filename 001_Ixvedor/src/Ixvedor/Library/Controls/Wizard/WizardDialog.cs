@@ -569,6 +569,9 @@ namespace Ixvedor.Library.Controls.Wizard
 			// creating the Bitmap fails.
 			System.IO.Stream stream = Assembly.GetAssembly(typeof(WizardDialog)).GetManifestResourceStream("Ixvedor.Library.Controls.Wizard.wizard.gif");
 			Bitmap pic = new Bitmap(stream);
+			// The picture box does not dispose its image, so the dialog disposes both.
+			toBeDisposed.Add(pic);
+			toBeDisposed.Add(stream);
 		
 			Ixvedor.Library.Controls.Divider.DividerPanel dividerPanel = new Controls.Divider.DividerPanel();
 			PictureBox pictureBox = new PictureBox();
@@ -719,9 +722,9 @@ namespace Ixvedor.Library.Controls.Wizard
 		
 		private void WizardDialog_Load(object sender, EventArgs e)
 		{
-			// Both version parts are tested, with & so both are always evaluated. Restyling
-			// happens only when a manifest file sits beside the executable.
-			if (System.Environment.OSVersion.Version.Major > 4 & System.Environment.OSVersion.Version.Minor > 0 )
+			// Versions from 5.1 on are restyled. Restyling happens only when a manifest file sits
+			// beside the executable.
+			if (System.Environment.OSVersion.Version >= new Version(5, 1))
 			{
 				if (System.IO.File.Exists(Application.ExecutablePath + ".manifest"))
 				{
