@@ -19,30 +19,30 @@ namespace PdhCollector
     }
 
     /// <summary>
-    /// The native functions the stub calls: allocation, the block's constructor (lr) and its
-    /// RemoveAllItems (lz).
+    /// The native functions the stub calls: allocation, the block's constructor and its
+    /// RemoveAllItems.
     /// </summary>
-    internal static unsafe class Module1
+    internal static unsafe class PdhCollectorNative
     {
-        public static void* @new(uint size)
+        public static void* Allocate(uint size)
         {
             return (void*)Marshal.AllocHGlobal((int)size);
         }
 
-        public static void delete(void* block)
+        public static void Free(void* block)
         {
             Marshal.FreeHGlobal((IntPtr)block);
         }
 
         // The stub passes 1; the tables need no setting from it.
-        public static PdhCollectorImplementation* lr(PdhCollectorImplementation* block, uint flags)
+        public static PdhCollectorImplementation* Construct(PdhCollectorImplementation* block, uint flags)
         {
             block->items = GCHandle.ToIntPtr(GCHandle.Alloc(new Hashtable()));
             block->counters = GCHandle.ToIntPtr(GCHandle.Alloc(new Hashtable()));
             return block;
         }
 
-        public static void lz(PdhCollectorImplementation* block)
+        public static void RemoveAllItems(PdhCollectorImplementation* block)
         {
             Table(block->items).Clear();
             Table(block->counters).Clear();
@@ -63,9 +63,9 @@ namespace PdhCollector
     {
         public unsafe PerformanceValue[] Collect(DateTime time)
         {
-            Hashtable counters = Module1.Table(collector->counters);
+            Hashtable counters = PdhCollectorNative.Table(collector->counters);
             ArrayList vals = new ArrayList();
-            foreach (PerformanceItem item in Module1.Table(collector->items).Values)
+            foreach (PerformanceItem item in PdhCollectorNative.Table(collector->items).Values)
             {
                 string[] instances = item.Instance == PerformanceItem.ALL || item.Instance == PerformanceItem.ANY
                     ? GetInstanceNames(item.Category)
@@ -80,7 +80,7 @@ namespace PdhCollector
                     PerformanceValue pv = new PerformanceValue(item.Category, item.Counter, instance);
                     pv.Time = time;
                     pv.Value = pc.NextValue();
-                    pv.Type = GetType((uint)pc.CounterType);
+                    pv.Type = GetType(pc.CounterType);
                     vals.Add(pv);
                 }
             }
@@ -98,7 +98,7 @@ namespace PdhCollector
 
         public unsafe PerformanceItem[] GetItems()
         {
-            Hashtable items = Module1.Table(collector->items);
+            Hashtable items = PdhCollectorNative.Table(collector->items);
             PerformanceItem[] result = new PerformanceItem[items.Count];
             items.Values.CopyTo(result, 0);
             return result;
@@ -128,13 +128,13 @@ namespace PdhCollector
                 || (item.Instance != PerformanceItem.NO_INSTANCE && item.Instance != PerformanceItem.ALL && item.Instance != PerformanceItem.ANY
                     && Array.IndexOf(GetInstanceNames(item.Category), item.Instance) < 0))
                 throw new InvalidOperationException("Counter " + item + " does not exist.");
-            Module1.Table(collector->items)[item.InstanceID] = item;
+            PdhCollectorNative.Table(collector->items)[item.InstanceID] = item;
         }
 
         public unsafe void RemoveItem(PerformanceItem item)
         {
-            Module1.Table(collector->items).Remove(item.InstanceID);
-            Module1.Table(collector->counters).Remove(item.InstanceID);
+            PdhCollectorNative.Table(collector->items).Remove(item.InstanceID);
+            PdhCollectorNative.Table(collector->counters).Remove(item.InstanceID);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace PdhCollector
         /// </summary>
         public unsafe bool Contains(PerformanceItem item)
         {
-            Hashtable items = Module1.Table(collector->items);
+            Hashtable items = PdhCollectorNative.Table(collector->items);
             return items.ContainsKey(item.InstanceID)
                 || items.ContainsKey(new PerformanceItem(item.Category, item.Counter, PerformanceItem.ALL).InstanceID)
                 || items.ContainsKey(new PerformanceItem(item.Category, item.Counter, PerformanceItem.ANY).InstanceID);
@@ -198,7 +198,7 @@ namespace PdhCollector
         {
             GCHandle.FromIntPtr(collector->items).Free();
             GCHandle.FromIntPtr(collector->counters).Free();
-            Module1.delete(collector);
+            PdhCollectorNative.Free(collector);
             collector = null;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using Ixvedor.Library.Performance;
 
 
@@ -12,67 +13,67 @@ namespace PdhCollector
         /// </summary>
         private unsafe PdhCollectorImplementation* collector;
 
-        private Ixvedor.Library.Performance.PerformanceItemType GetType(UInt32 type)
+        private PerformanceItemType GetType(PerformanceCounterType type)
         {
             switch (type)
             {
-                case 1073939458:
+                case PerformanceCounterType.AverageBase:
                     return PerformanceItemType.AverageBase;
-                case 1073874176:
+                case PerformanceCounterType.AverageCount64:
                     return PerformanceItemType.AverageCount64;
-                case 805438464:
+                case PerformanceCounterType.AverageTimer32:
                     return PerformanceItemType.AverageTimer32;
-                case 4195328:
+                case PerformanceCounterType.CounterDelta32:
                     return PerformanceItemType.CounterDelta32;
-                case 4195584:
+                case PerformanceCounterType.CounterDelta64:
                     return PerformanceItemType.CounterDelta64;
-                case 1107494144:
+                case PerformanceCounterType.CounterMultiBase:
                     return PerformanceItemType.CounterMultiBase;
-                case 574686464:
+                case PerformanceCounterType.CounterMultiTimer:
                     return PerformanceItemType.CounterMultiTimer;
-                case 575735040:
+                case PerformanceCounterType.CounterMultiTimer100Ns:
                     return PerformanceItemType.CounterMultiTimer100Ns;
-                case 592512256:
+                case PerformanceCounterType.CounterMultiTimer100NsInverse:
                     return PerformanceItemType.CounterMultiTimer100NsInverse;
-                case 591463680:
+                case PerformanceCounterType.CounterMultiTimerInverse:
                     return PerformanceItemType.CounterMultiTimerInverse;
-                case 541132032:
+                case PerformanceCounterType.CounterTimer:
                     return PerformanceItemType.CounterTimer;
-                case 557909248:
+                case PerformanceCounterType.CounterTimerInverse:
                     return PerformanceItemType.CounterTimerInverse;
-                case 4523008:
+                case PerformanceCounterType.CountPerTimeInterval32:
                     return PerformanceItemType.CountPerTimeInterval32;
-                case 4523264:
+                case PerformanceCounterType.CountPerTimeInterval64:
                     return PerformanceItemType.CountPerTimeInterval64;
-                case 807666944:
+                case PerformanceCounterType.ElapsedTime:
                     return PerformanceItemType.ElapsedTime;
-                case 65536:
+                case PerformanceCounterType.NumberOfItems32:
                     return PerformanceItemType.NumberOfItems32;
-                case 65792:
+                case PerformanceCounterType.NumberOfItems64:
                     return PerformanceItemType.NumberOfItems64;
                 // Zero is a listed code, so a zero type yields NumberOfItemsHEX32 rather than
                 // Unknown.
-                case 0:
+                case PerformanceCounterType.NumberOfItemsHEX32:
                     return PerformanceItemType.NumberOfItemsHEX32;
-                case 256:
+                case PerformanceCounterType.NumberOfItemsHEX64:
                     return PerformanceItemType.NumberOfItemsHEX64;
-                case 272696320:
+                case PerformanceCounterType.RateOfCountsPerSecond32:
                     return PerformanceItemType.RateOfCountsPerSecond32;
-                case 272696576:
+                case PerformanceCounterType.RateOfCountsPerSecond64:
                     return PerformanceItemType.RateOfCountsPerSecond64;
-                case 1073939459:
+                case PerformanceCounterType.RawBase:
                     return PerformanceItemType.RawBase;
-                case 537003008:
+                case PerformanceCounterType.RawFraction:
                     return PerformanceItemType.RawFraction;
-                case 1073939457:
+                case PerformanceCounterType.SampleBase:
                     return PerformanceItemType.SampleBase;
-                case 4260864:
+                case PerformanceCounterType.SampleCounter:
                     return PerformanceItemType.SampleCounter;
-                case 549585920:
+                case PerformanceCounterType.SampleFraction:
                     return PerformanceItemType.SampleFraction;
-                case 542180608:
+                case PerformanceCounterType.Timer100Ns:
                     return PerformanceItemType.Timer100Ns;
-                case 558957824:
+                case PerformanceCounterType.Timer100NsInverse:
                     return PerformanceItemType.Timer100NsInverse;
                 // Unlisted codes map to Unknown instead of throwing, so callers must check for it.
                 default:
@@ -81,37 +82,33 @@ namespace PdhCollector
         }
         public unsafe PdhCollectorStub()
         {
-
-// The block is cast to PdhCollectorImplementation*, so this byte count must cover that type's
-// native size.
-uint implementationSize  =    44 ;
-            PdhCollectorImplementation* @new = (PdhCollectorImplementation*)Module1.@new((uint)implementationSize);
-            PdhCollectorImplementation* arg_61_0;
+            PdhCollectorImplementation* block = (PdhCollectorImplementation*)PdhCollectorNative.Allocate((uint)sizeof(PdhCollectorImplementation));
+            PdhCollectorImplementation* implementation;
             try
             {
-                // A null allocation leaves collector null instead of passing a null pointer to lr.
-                if (@new == null)
+                // A null allocation leaves collector null instead of passing a null pointer to Construct.
+                if (block == null)
                 {
-                    arg_61_0 = null;
+                    implementation = null;
                 }
                 else
                 {
-                    arg_61_0 = Module1.lr(@new, 1u);
+                    implementation = PdhCollectorNative.Construct(block, 1u);
                 }
             }
             catch
             {
                     // Only the initializing call is inside the try, so if it throws, the raw block
                     // is freed here before rethrowing and is not leaked.
-                    Module1.delete((void*)@new);
+                    PdhCollectorNative.Free(block);
                 
                 throw;
             }
-            this.collector = arg_61_0;
+            this.collector = implementation;
         }
         public unsafe void RemoveAllItems()
         {
-            Module1.lz(this.collector);
+            PdhCollectorNative.RemoveAllItems(this.collector);
         }
         public void Dispose()
         {
