@@ -39,7 +39,7 @@ namespace Ixvedor.Info
 		/// </summary>
 		public SessionData()
 		{
-			SessionID = (uint)0;
+			SessionID = 0;
 			UserName = "";
 			Started = DateTime.Now;
 			LogonType = SessionLogonType.Interactive;

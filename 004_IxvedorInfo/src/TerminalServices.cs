@@ -368,7 +368,7 @@ namespace Ixvedor.Info
 		/// </summary>
 		private static string DisplayError()
 		{
-			int dwFlags = Marshal.GetLastWin32Error();
+			int lastError = Marshal.GetLastWin32Error();
 			//FORMAT_MESSAGE_ALLOCATE_BUFFER = 	0x00000100,
 			//FORMAT_MESSAGE_IGNORE_INSERTS  = 	0x00000200,
 			//FORMAT_MESSAGE_FROM_SYSTEM     = 	0x00001000,
@@ -377,7 +377,7 @@ namespace Ixvedor.Info
 			// The flags ask the system to allocate the text buffer, ignore inserts and look up
 			// system messages. That buffer must be released with LocalFree, and null is returned
 			// when no message is found.
-			uint returnCode = FormatMessage(0x100 | 0x200 | 0x1000, IntPtr.Zero, (uint)dwFlags, 0, ref lpBuffer, 0, IntPtr.Zero);
+			uint returnCode = FormatMessage(0x100 | 0x200 | 0x1000, IntPtr.Zero, (uint)lastError, 0, ref lpBuffer, 0, IntPtr.Zero);
 			if (returnCode == 0)
 			{
 				int err = Marshal.GetLastWin32Error();
