@@ -75,11 +75,11 @@ namespace Ixvedor.Sentry
 			System.GC.SuppressFinalize(this);
 		}
 
-		private void Dispose(bool disposable)
+		private void Dispose(bool disposing)
 		{
             if(!this.disposed) 
             {
-                if(disposable)
+                if(disposing)
                 {
 					// The log line is written before the stream is closed. Only the explicit
 					// Dispose path touches logStream, because during finalization that stream may
@@ -231,17 +231,17 @@ namespace Ixvedor.Sentry
 		/// </summary>
 		private void IndexSMFFiles()
 		{
-			FileSystemInfo[] deprecatedInfos = directory.GetFileSystemInfos(SMF_FILE_TYPE);
+			FileSystemInfo[] foundInfos = directory.GetFileSystemInfos(SMF_FILE_TYPE);
 			//first see if any of the previously indexed files have been removed
 			foreach(SMFFile file in new ArrayList(smfFiles)) {
-				if(!Exists(file.FileInfo, deprecatedInfos)) { //if we can't find it anymore
+				if(!Exists(file.FileInfo, foundInfos)) { //if we can't find it anymore
 					smfFiles.Remove(file);	//remove it from the collection
 					Dump( GetShortLogRecord("File removed: " + file.FileInfo.FullName) );
 				}
 			}
 			//look for new files
 			FileSystemInfo[] erroneousInfos = (FileSystemInfo[])erroneousFiles.ToArray(typeof(System.IO.FileSystemInfo));
-			foreach(FileSystemInfo info in deprecatedInfos) {
+			foreach(FileSystemInfo info in foundInfos) {
 				FileInfo fi = (FileInfo)info;
 				//skip files that could not be read before
 				if(!Exists(fi, erroneousInfos)) {
@@ -406,8 +406,8 @@ namespace Ixvedor.Sentry
 			Console.WriteLine(smfFile.FirstTime);
 			Console.WriteLine(smfFile.LastTime);
 			PerfClass[] perfClasses = smfFile.GetPerfClasses();
-			foreach(PerfClass polk in perfClasses) {
-				Console.WriteLine(polk.ToString());
+			foreach(PerfClass perfClass in perfClasses) {
+				Console.WriteLine(perfClass.ToString());
 			}
 		}
 	} //class SMF
