@@ -155,7 +155,7 @@ namespace Ixvedor.Library.Controls
 			base.OnPaint (e);
 
 			// Find the center of the border.
-			int borderSize = (int)System.Math.Ceiling((float)BorderWidth/2.0F);
+			int borderSize = (int)System.Math.Ceiling(BorderWidth/2.0F);
 
 			// Account for border
 			int width = this.Width - (2 * borderSize);
@@ -212,7 +212,7 @@ namespace Ixvedor.Library.Controls
 			{
 				// For BorderWidth 2 the flat inset is 3 and the rounded-side inset is 3 + Rounding
 				// = 8.
-				int flatBit = 1 + (int)System.Math.Ceiling((float)BorderWidth/2.0F) * 2;
+				int flatBit = 1 + (int)System.Math.Ceiling(BorderWidth/2.0F) * 2;
 				int horizontalBit = flatBit + Rounding;
 
 				// The rounding inset goes on the longer dimension. A 200x40 control gives (8, 3,

@@ -317,7 +317,7 @@ namespace Ixvedor.Library.Controls
 			// ignored.
 			if (LinkClickedHandler != null && link != null && link.LinkData != null)
 			{
-				LinkClickedHandler((object) this, (LinkLabelText) link.LinkData);
+				LinkClickedHandler(this, (LinkLabelText) link.LinkData);
 			}
 		}
 

@@ -184,16 +184,16 @@ namespace Ixvedor.Library.Controls
 
 		private void ScrollRtfBox()
 		{
-			ScrollDirection nextStopMove = this.CurrentDirection;
+			ScrollDirection nextDirection = this.CurrentDirection;
 
-			if (nextStopMove == ScrollDirection.Left)
+			if (nextDirection == ScrollDirection.Left)
 				this.MoveLeft();
-			if (nextStopMove == ScrollDirection.Right)
+			if (nextDirection == ScrollDirection.Right)
 				this.MoveRight();
 
 			// The returned state is applied in the same tick, so a turn moves in the new direction
 			// at once.
-			this._currentDirection = nextStopMove;
+			this._currentDirection = nextDirection;
 		}
 
 		private void MoveLeft()

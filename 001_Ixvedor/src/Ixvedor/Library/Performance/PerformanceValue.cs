@@ -10,13 +10,13 @@ namespace Ixvedor.Library.Performance
 		private DateTime	time;
 		private double		val;
 
-		public PerformanceValue(String category, string item) 
-			: base(category, item) 
+		public PerformanceValue(String category, string counter) 
+			: base(category, counter) 
 		{
 		}
 
-		public PerformanceValue(String category, string item, string instance)
-			: base(category, item, instance)
+		public PerformanceValue(String category, string counter, string instance)
+			: base(category, counter, instance)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace Ixvedor.Library.Controls.Wizard {
 		/// <summary>
 		/// Receives a PageChangedEvent from the IPageChangeProvider it was added to.
 		/// </summary>
-		void pageChanged(PageChangedEvent eventName);
+		void pageChanged(PageChangedEvent pageChangedEvent);
 
 		#endregion
 

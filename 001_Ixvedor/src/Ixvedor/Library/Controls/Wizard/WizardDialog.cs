@@ -477,11 +477,11 @@ namespace Ixvedor.Library.Controls.Wizard
 		/**
 		 * Notify listeners that we are changing pages.
 		 */
-		protected internal virtual void firePageChanged(PageChangedEvent event_Renamed)
+		protected internal virtual void firePageChanged(PageChangedEvent pageChangedEvent)
 		{
 			// Listeners run synchronously, in the order the list yields them.
 			foreach (IPageChangedListener l in pageChangedListeners.Listeners) {
-				l.pageChanged(event_Renamed);
+				l.pageChanged(pageChangedEvent);
 			}
 		}
 
@@ -603,7 +603,7 @@ namespace Ixvedor.Library.Controls.Wizard
 			messageLabel.Font = wizard.MessageFont;
 
 
-			pictureBox.Anchor = ((AnchorStyles) ((AnchorStyles.Top | AnchorStyles.Right)));
+			pictureBox.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			pictureBox.Image = pic;
 			// The picture is pinned to the right edge of the page width and anchored top-right.
 			pictureBox.Location = new Point(pageSize.Width - pic.Width, 0);
