@@ -63,8 +63,7 @@ namespace Ixvedor.Performance {
 			// average stands, so neither case divides by zero.
 			if (avgSpan.TotalSeconds == 0) return crt;
 			if (crtSpan.TotalSeconds == 0) return avg;
-			double nAvg = (avg * avgSpan.TotalSeconds + crt * crtSpan.TotalSeconds) / (avgSpan.TotalSeconds + crtSpan.TotalSeconds);
-			return nAvg;
+			return (avg * avgSpan.TotalSeconds + crt * crtSpan.TotalSeconds) / (avgSpan.TotalSeconds + crtSpan.TotalSeconds);
 		}
 	}
 

@@ -57,7 +57,7 @@ namespace Ixvedor.Performance {
 				DateTime collectTime = DateTime.Now;
 				try {
 					lock (collector) {
-						vals = (PerformanceValue[])collector.Collect(collectTime);
+						vals = collector.Collect(collectTime);
 					}
 				}
 				catch(Exception e) {
@@ -169,7 +169,7 @@ namespace Ixvedor.Performance {
 
 		public PerformanceItem[] GetItems() {
 			lock (collector) {
-				return (PerformanceItem[])collector.GetItems();
+				return collector.GetItems();
 			}
 		}
 
@@ -236,7 +236,7 @@ namespace Ixvedor.Performance {
 
 		public string[] GetCategories() {
 			try {
-				return (string[])collector.GetCategories();
+				return collector.GetCategories();
 			} catch (Exception e) {
 				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
@@ -245,7 +245,7 @@ namespace Ixvedor.Performance {
 
 		public string[] GetCounters(string category) {
 			try {
-				return (string[])collector.GetCounters(category);
+				return collector.GetCounters(category);
 			} catch (Exception e) {
 				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
 			}
@@ -256,7 +256,7 @@ namespace Ixvedor.Performance {
 		public string[] GetInstanceNames(string categoryName) {
 			try {
 				lock (collector) {
-					return (string[])collector.GetInstanceNames(categoryName);
+					return collector.GetInstanceNames(categoryName);
 				}
 			} catch (Exception e) {
 				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));
@@ -267,7 +267,7 @@ namespace Ixvedor.Performance {
 		public string[] GetAllInstanceNames(string category) {
 			try {
 				lock (collector) {
-					return (string[])collector.GetAllInstanceNames(category);
+					return collector.GetAllInstanceNames(category);
 				}
 			} catch (Exception e) {
 				if (collectorError != null) collectorError(this, new CollectorErrorArgs(new Message(e, Message.ERROR)));

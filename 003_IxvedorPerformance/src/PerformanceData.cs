@@ -202,9 +202,9 @@ namespace Ixvedor.Performance
 		{
 			_parent = null;
 			_name = null;
-			foreach( CurrentSampleInstance obj in _instances )
+			foreach( CurrentSampleInstance instance in _instances )
 			{
-				obj.Clear();
+				instance.Clear();
 			}
 			_instances.Clear();
 			_instances = null;
@@ -301,9 +301,9 @@ namespace Ixvedor.Performance
 		public void SetFirstStamp( DateTime time )
 		{
 			_firstStamp = time;
-			foreach( CurrentSampleInstance ctr in _instances )
+			foreach( CurrentSampleInstance instance in _instances )
 			{
-				ctr.FirstStamp = time;
+				instance.FirstStamp = time;
 			}
 		}
 		
@@ -381,9 +381,9 @@ namespace Ixvedor.Performance
 		{
 			_parent = null;
 			_name = null;
-			foreach( CurrentSampleCounter obj in _counters )
+			foreach( CurrentSampleCounter counter in _counters )
 			{
-				obj.Clear();
+				counter.Clear();
 			}
 			_counters.Clear();
 			_counters = null;
@@ -503,9 +503,9 @@ namespace Ixvedor.Performance
 		/// </summary>
 		public void Clear()
 		{
-			foreach( CurrentSampleCategory obj in _categories )
+			foreach( CurrentSampleCategory category in _categories )
 			{
-				obj.Clear();
+				category.Clear();
 			}
 			_categories.Clear();
 			_categories = null;

@@ -44,20 +44,20 @@ namespace Ixvedor.Performance
 		{
 			if (filename != null)
 			{
-				Resource[] r = null;
+				Resource[] loadedResources = null;
 				try
 				{
 					// A relative file name is taken from the current working directory, and any
 					// read error leaves the resource list empty.
-					r = Ixvedor.SPA.FileUtil.ReadFromXMLFile(System.IO.Path.Combine(Environment.CurrentDirectory, filename));
+					loadedResources = Ixvedor.SPA.FileUtil.ReadFromXMLFile(System.IO.Path.Combine(Environment.CurrentDirectory, filename));
 				}
 				catch(Exception)
 				{
-					r = new Resource[0];
+					loadedResources = new Resource[0];
 				}
 				finally
 				{
-					resources = r;
+					resources = loadedResources;
 				}
 			}
 		}

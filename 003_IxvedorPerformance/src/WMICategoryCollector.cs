@@ -27,21 +27,21 @@ namespace Ixvedor.Performance
 		{
 			// A counter is created on first use; later items for the same counter only add
 			// instances to it.
-			WMICounterCollector ic = (WMICounterCollector) counters[pi.Counter];
-			if (ic == null)
+			WMICounterCollector counterCollector = (WMICounterCollector) counters[pi.Counter];
+			if (counterCollector == null)
 			{
-				ic = new WMICounterCollector(pcc.CategoryName, pi.Counter, this);
-				counters.Add(pi.Counter, ic);
+				counterCollector = new WMICounterCollector(pcc.CategoryName, pi.Counter, this);
+				counters.Add(pi.Counter, counterCollector);
 			}
 			// ALL and ANY both switch the counter to collect every instance instead of adding a
 			// named one.
 			if (String.Compare(pi.Instance, PerformanceItem.ALL) == 0 || String.Compare(pi.Instance, PerformanceItem.ANY) == 0)
 			{
-				ic.CollectAllInstances = true;
+				counterCollector.CollectAllInstances = true;
 			}
 			else
 			{
-				ic.AddInstanceCollector(WMIInstances.InstanceToWMIInstance(pcc, pi.Instance));
+				counterCollector.AddInstanceCollector(WMIInstances.InstanceToWMIInstance(pcc, pi.Instance));
 			}
 		}
 		//
@@ -57,12 +57,12 @@ namespace Ixvedor.Performance
 		//
 		public bool Contains(PerformanceItem pi)
 		{
-			WMICounterCollector ic = (WMICounterCollector) counters[pi.Counter];
-			if (ic == null)
+			WMICounterCollector counterCollector = (WMICounterCollector) counters[pi.Counter];
+			if (counterCollector == null)
 			{
 				return false;
 			}
-			if (ic.CollectAllInstances)
+			if (counterCollector.CollectAllInstances)
 			{
 				return true;
 			}
@@ -70,11 +70,11 @@ namespace Ixvedor.Performance
 			// returns false.
 			if (String.Compare(pi.Instance, PerformanceItem.ALL) == 0 || String.Compare(pi.Instance, PerformanceItem.ANY) == 0)
 			{
-				return ic.CollectAllInstances;
+				return counterCollector.CollectAllInstances;
 			}
 			else
 			{
-				return ic.ContainsInstanceCollector(WMIInstances.InstanceToWMIInstance(pcc, pi.Instance));
+				return counterCollector.ContainsInstanceCollector(WMIInstances.InstanceToWMIInstance(pcc, pi.Instance));
 			}
 		}
 		//
@@ -91,9 +91,9 @@ namespace Ixvedor.Performance
 		{
 			ArrayList valueList = new ArrayList();
 			// Hashtable order is not defined, so values come back in no fixed counter order.
-			foreach (WMICounterCollector ic in counters.Values)
+			foreach (WMICounterCollector counterCollector in counters.Values)
 			{
-				valueList.AddRange(ic.Collect(time));
+				valueList.AddRange(counterCollector.Collect(time));
 			}
 			return (PerformanceValue[]) valueList.ToArray(typeof(PerformanceValue));
 		}
@@ -103,9 +103,9 @@ namespace Ixvedor.Performance
 		public PerformanceItem[] GetPerformanceItems()
 		{
 			ArrayList itemList = new ArrayList();
-			foreach (WMICounterCollector ic in counters.Values)
+			foreach (WMICounterCollector counterCollector in counters.Values)
 			{
-				itemList.AddRange(ic.GetPerformanceItems());
+				itemList.AddRange(counterCollector.GetPerformanceItems());
 			}
 			return (PerformanceItem[]) itemList.ToArray(typeof(PerformanceItem));
 		}

@@ -131,15 +131,15 @@ namespace Ixvedor.Performance
 		{
 			// GetItems takes the same lock, which is reentrant, so SetItems and AddItem can call
 			// it while holding the lock.
-			ArrayList v = new ArrayList();
+			ArrayList items = new ArrayList();
 			lock (categories.SyncRoot)
 			{
 				foreach(WMICategoryCollector c in categories.Values)
 				{
-					v.AddRange(c.GetPerformanceItems());
+					items.AddRange(c.GetPerformanceItems());
 				}
 			}
-			return (PerformanceItem[]) v.ToArray(typeof(PerformanceItem));			
+			return (PerformanceItem[]) items.ToArray(typeof(PerformanceItem));			
 		}
     /// <summary>
     /// Sets items for this ICollector.
@@ -579,8 +579,8 @@ namespace Ixvedor.Performance {
 			if (wmiInstances.Length == 0) {
 				instances.Add(PerformanceItem.NO_INSTANCE);
 			} else {
-				foreach (string i in wmiInstances) {
-					instances.Add(WMIInstanceToInstance(i));
+				foreach (string wmiInstance in wmiInstances) {
+					instances.Add(WMIInstanceToInstance(wmiInstance));
 				}
 				if (instances.Contains(PerformanceItem.TOTAL) == false && instances.Contains(PerformanceItem.TOTAL) == false) {
 					instances.Add(PerformanceItem.TOTAL);
