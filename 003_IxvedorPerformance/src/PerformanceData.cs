@@ -158,10 +158,10 @@ namespace Ixvedor.Performance
 		{
 			get
 			{
-				foreach( CurrentSampleInstance pav in _instances )
+				foreach( CurrentSampleInstance instance in _instances )
 				{
-					if( pav.Id == instanceID )
-						return pav;
+					if( instance.Id == instanceID )
+						return instance;
 				}
 				return null;
 			}
@@ -345,10 +345,10 @@ namespace Ixvedor.Performance
 		{
 			get
 			{
-				foreach( CurrentSampleCounter pav in _counters )
+				foreach( CurrentSampleCounter counter in _counters )
 				{
-					if( pav.Id == counterID )
-						return pav;
+					if( counter.Id == counterID )
+						return counter;
 				}
 				return null;
 			}
@@ -466,10 +466,10 @@ namespace Ixvedor.Performance
 		{
 			get
 			{
-				foreach( CurrentSampleCategory pav in _categories )
+				foreach( CurrentSampleCategory category in _categories )
 				{
-					if( pav.Id == categoryID )
-						return pav;
+					if( category.Id == categoryID )
+						return category;
 				}
 				return null;
 			}
@@ -689,9 +689,9 @@ namespace Ixvedor.Performance
 					return new Ixvedor.Library.Performance.PerformanceValue[0];
 				}
 				CurrentSampleInstance[] instances = counter.CurrentSampleInstances;
-				foreach( CurrentSampleInstance instanc in instances )
+				foreach( CurrentSampleInstance instance in instances )
 				{
-					values.Add( instanc.PerformanceValue );
+					values.Add( instance.PerformanceValue );
 				}
 				return (Ixvedor.Library.Performance.PerformanceValue[])values.ToArray(typeof(Ixvedor.Library.Performance.PerformanceValue));
 			}
@@ -1009,9 +1009,9 @@ namespace Ixvedor.Performance
 					return new Ixvedor.Library.Performance.PerformanceValue[0];
 				}
 				CurrentSampleInstance[] instances = counter.CurrentSampleInstances;
-				foreach( CurrentSampleInstance instanc in instances )
+				foreach( CurrentSampleInstance instance in instances )
 				{
-					values.Add( instanc.AverageSample );
+					values.Add( instance.AverageSample );
 				}
 				return (Ixvedor.Library.Performance.PerformanceValue[])values.ToArray(typeof(Ixvedor.Library.Performance.PerformanceValue));
 			}

@@ -221,9 +221,9 @@ namespace Ixvedor.Performance
 		{
 			get
 			{
-				foreach(SampleCounter samp in this._counters)
+				foreach(SampleCounter counter in this._counters)
 				{
-					if(samp.Id == counterID) return samp;
+					if(counter.Id == counterID) return counter;
 				}
 				return null;
 			}		
@@ -307,9 +307,9 @@ namespace Ixvedor.Performance
 		{
 			get
 			{
-				foreach(SampleCategory samp in this._categories)
+				foreach(SampleCategory category in this._categories)
 				{
-					if(samp.Id == categoryID) return samp; 
+					if(category.Id == categoryID) return category; 
 				}
 				return null;
 			}		
