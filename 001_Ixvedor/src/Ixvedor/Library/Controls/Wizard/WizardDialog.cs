@@ -480,8 +480,8 @@ namespace Ixvedor.Library.Controls.Wizard
 		protected internal virtual void firePageChanged(PageChangedEvent pageChangedEvent)
 		{
 			// Listeners run synchronously, in the order the list yields them.
-			foreach (IPageChangedListener l in pageChangedListeners.Listeners) {
-				l.pageChanged(pageChangedEvent);
+			foreach (IPageChangedListener listener in pageChangedListeners.Listeners) {
+				listener.pageChanged(pageChangedEvent);
 			}
 		}
 
